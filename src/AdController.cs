@@ -1,0 +1,109 @@
+using HyperCasual;
+using HyperCasual.Ads;
+using UnityEngine;
+
+public class AdController : SingletonMonoBehaviour<AdController>
+{
+    bool ShowReward = false;
+
+    public void ShowIntersticialWhenGameEnd(System.Action action)
+    { 
+        var fromLastInterstial = SettingsObject<AdManager>.Instance.GetTimeSpanFromLastInterstitial();
+        
+        // Shows an interstitial only when at least IntersticialSec seconds have passed since the
+        // last one. The action runs on both show and failure, so the game always continues.
+        if(fromLastInterstial.TotalSeconds >= SingletonMonoBehaviour<SettingManager>.Instance.IntersticialSec)
+        {
+            SettingsObject<AdManager>.Instance.ShowInterstitialWithKey("ad_of_continue",
+                () => 
+                { 
+                    action();
+
+                }, _ =>
+                 {
+                     action();
+                 });
+        }
+        else
+        {
+            action();
+        }
+    }
+    public void ShowInterstisialWhenCancelRewardInRoulette(System.Action action)
+    {
+        // The interstitial is shown only when no reward ad has succeeded since this flag was last
+        // set. The flag is never reset to false outside this branch, so after any reward success
+        // this path always skips the ad.
+        if(!ShowReward)
+        {
+            ShowReward = false;
+
+            SettingsObject<AdManager>.Instance.ShowInterstitialWithKey("ad_of_cancel_reward_roulette",
+                () =>
+                {
+                    action();
+
+                }, _ =>
+                {
+                    action();
+                });
+        }
+        else
+        {
+            action();
+        }
+    }
+
+    public void ShowRewardWhenGetExtendLife(System.Action success, System.Action failure)
+    {
+        SettingsObject<AdManager>.Instance.ShowRewardBasedVideoWithKey("extend_life",
+            _ =>
+                {
+                    // Marks that a reward ad was watched. The roulette-cancel interstitial checks
+                    // this.
+                    ShowReward = true;
+                    success();
+                },
+            _ =>
+                {
+                    failure();
+                });
+    }
+
+    public void ShowRewardBeforeSpineRoulette(System.Action success, System.Action failure)
+    {
+        SettingsObject<AdManager>.Instance.ShowRewardBasedVideoWithKey("spin_roulette",
+            _ =>
+                {
+                    ShowReward = true;
+                    success();
+                },
+            _ =>
+                {
+                    failure();
+                });
+    }
+
+    public void ShowRewardWhenDoubleExp(System.Action success, System.Action failure)
+    {
+        SettingsObject<AdManager>.Instance.ShowRewardBasedVideoWithKey("double_exp",
+            _ =>
+                {
+                    ShowReward = true;
+                    success();
+                },
+            _ =>
+                {
+                    failure();
+                });
+    }
+
+    public void ShowRewardWhenRestartTournament(System.Action success, System.Action failure)
+    {
+        // Unlike the other reward ads, this one does not set ShowReward.
+        SettingsObject<AdManager>.Instance.ShowRewardBasedVideoWithKey("restart_tournament",
+            _ => success(),
+            _ => failure());
+    }
+
+}
