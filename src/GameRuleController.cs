@@ -163,9 +163,8 @@ public class GameRuleController : HyperCasual.SingletonMonoBehaviour<GameRuleCon
 
             enemy.SetSnowBall();
 
-            // In a one-on-one match the enemy chases. With more enemies, every enemy targets the
-            // player.
-            enemy.GetComponent<AIInputWrapper>().ChangeAI(enemyNum == 1 ? AIInputWrapper.AiType.SimpleChaser : AIInputWrapper.AiType.AttackPlayer);
+            // Every enemy chases and targets the player.
+            enemy.GetComponent<AIInputWrapper>().ChangeAI(AIInputWrapper.AiType.AttackPlayer);
         }
     }
 

@@ -4,7 +4,6 @@ using HyperCasual;
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using UniRx;
 

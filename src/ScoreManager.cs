@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using HyperCasual.Storages;
 using HyperCasual;
 using HyperCasual.StageSystem;

@@ -1,22 +1,16 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 using UniRx;
 
-using Firebase.Analytics;
-using Firebase.RemoteConfig;
 
 using HyperCasual;
 using HyperCasual.RemoteConfig;
-using UnityEngine.SceneManagement;
 using DG.Tweening;
 using System;
 using Firebase.InstanceId;
 using System.Threading.Tasks;
 
-using HyperCasual.Monetization;
 using HyperCasual.Storages;
-using HyperCasual.Authentication;
 using HyperCasual.Analytics;
 using HyperCasual.Vibration;
 

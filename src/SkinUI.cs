@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using HyperCasual;
+using User = HyperCasual.User;
 using HyperCasual.User.AchievementSystem;
 using UniRx;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using HyperCasual.Analytics;
 using HyperCasual.Storages;
-using HyperCasual.Utilities;
 using UnityEngine;
 
 public class SnowballEventManager

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections;
 
 using UnityEngine;
-using UnityEngine.Assertions;
 
 using UniRx;
 using DG.Tweening;

@@ -3,8 +3,6 @@ using UnityEngine;
 using UniRx;
 using HyperCasual;
 using HyperCasual.Ads;
-using HyperCasual.Store;
-using UnityEngine.Purchasing;
 using HyperCasual.Store.Purchase;
 
 public class VipManager : SingletonMonoBehaviour<VipManager>

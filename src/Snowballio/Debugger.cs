@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Firebase.Analytics;
 using UniRx;
 using HyperCasual;
 
