@@ -1,0 +1,168 @@
+// The start: builds the scene (Scene.cs), loads it, then runs the game on commands typed on standard
+// input, one a line. Time moves only with commands.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        string data = "./savedata";
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--seed" && i + 1 < args.Length) UnityEngine.Random.InitState(int.Parse(args[++i]));
+            else { Console.WriteLine($"unknown option {args[i]} (options: --data DIR, --seed N)"); return 2; }
+        }
+        System.IO.Directory.CreateDirectory(data);
+        Application.persistentDataPath = System.IO.Path.GetFullPath(data);
+
+        // Every state change is printed, before the game's own handlers run.
+        foreach (var f in typeof(StateManager).GetFields(BindingFlags.Public | BindingFlags.Static)
+                     .Where(f => f.FieldType == typeof(StateManager.State)))
+        {
+            var s = (StateManager.State)f.GetValue(null);
+            UniRx.ObservableExtensions.Subscribe(s.OnStart, _ => Console.WriteLine("state: " + s.Name));
+        }
+
+        Scene.Build();
+        Engine.LoadScene(typeof(StateManager).Assembly);
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                if (!Run(parts)) break;
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            {
+                Console.WriteLine($"bad command '{line}': {e.Message}");
+            }
+        }
+        return 0;
+    }
+
+    static readonly Vector3 Centre = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+
+    // Returns false on quit.
+    static bool Run(string[] p)
+    {
+        switch (p[0])
+        {
+            case "click":
+            {
+                var go = FindActive<Selectable>(p[1], p.Length > 2 ? int.Parse(p[2]) : 1);
+                if (go == null) break;
+                var ev = new PointerEventData() { position = Centre };
+                foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(ev);
+                foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(ev);
+                foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(ev);
+                Engine.Step();
+                break;
+            }
+            case "type":
+            {
+                var go = FindActive<InputField>(p[1], 1);
+                if (go == null) break;
+                var field = go.GetComponent<InputField>();
+                var text = p.Length > 2 ? p[2] : "";
+                field.text = text;
+                field.onEndEdit.Invoke(text);
+                Engine.Step();
+                break;
+            }
+            case "drag":
+            {
+                var a = p.Length > 2 ? (p[1] + " " + p[2]).Split(' ', StringSplitOptions.RemoveEmptyEntries) : new[] { p[1] };
+                float dx = F(a[0]), dy = F(a[1]), sec = F(a[2]);
+                int frames = Math.Max(1, (int)Math.Ceiling(sec / Engine.FrameStep - 1e-4));
+                Input.SetMouse(true, Centre);
+                Engine.Step();
+                for (int i = 1; i <= frames; i++)
+                {
+                    Input.SetMouse(true, Centre + new Vector3(dx * i / frames, dy * i / frames, 0f));
+                    Engine.Step();
+                }
+                Input.SetMouse(false, Centre + new Vector3(dx, dy, 0f));
+                Engine.Step();
+                break;
+            }
+            case "swipe":
+            {
+                float dx = F(p[2]);
+                var go = FindActive<IDragHandler>(p[1], 1);
+                if (go == null) break;
+                var ev = new PointerEventData() { position = Centre, pressPosition = Centre };
+                foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(ev);
+                Engine.Step();
+                const int steps = 5;
+                for (int i = 1; i <= steps; i++)
+                {
+                    ev.delta = new Vector2(dx / steps, 0f);
+                    ev.position = Centre + new Vector3(dx * i / steps, 0f, 0f);
+                    foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(ev);
+                    Engine.Step();
+                }
+                foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(ev);
+                Engine.Step();
+                break;
+            }
+            case "key":
+                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true));
+                Engine.Step();
+                break;
+            case "wait":
+                Engine.Run(F(p[1]));
+                break;
+            case "state":
+            {
+                var cur = (StateManager.State)typeof(StateManager)
+                    .GetField("current", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Console.WriteLine(cur?.Name);
+                break;
+            }
+            case "screen":
+                foreach (var c in UnityEngine.Object.FindObjectsOfType<Component>())
+                {
+                    if (!c.gameObject.activeInHierarchy) continue;
+                    if (c is Text t) Console.WriteLine($"{t.name}: {t.text.Replace("\n", " ")}");
+                    else if (c is InputField f) Console.WriteLine($"{f.name}: \"{f.text}\"");
+                    else if (c is Button b) Console.WriteLine($"[{b.name}]");
+                }
+                break;
+            case "where": // TEMP
+                foreach (var b in UnityEngine.Object.FindObjectsOfType<BallHolderController>())
+                    Console.WriteLine($"{b.PlayerName} pos={b.transform.position} dead={b.isDead} ball={b.heldBall?.Size} scale={b.transform.localScale.x} vel={b.GetComponent<Rigidbody>().velocity}");
+                break;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine($"unknown command '{p[0]}' (click NAME [N], type NAME TEXT, drag DX DY SECONDS, swipe NAME DX, key KEY, wait SECONDS, state, screen, quit)");
+                break;
+        }
+        return true;
+    }
+
+    static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    // The n-th (1-based) active GameObject of that name that has a T.
+    static GameObject FindActive<T>(string name, int n) where T : class
+    {
+        var found = UnityEngine.Object.FindObjectsOfType<Component>().OfType<T>().Cast<Component>()
+            .Select(c => c.gameObject).Distinct()
+            .Where(g => g.name == name && g.activeInHierarchy).ToList();
+        if (found.Count >= n && n >= 1) return found[n - 1];
+        Console.WriteLine(found.Count == 0 ? $"no active '{name}' here" : $"only {found.Count} active '{name}' here");
+        return null;
+    }
+}
