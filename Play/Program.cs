@@ -33,6 +33,11 @@ static class Program
 
         Scene.Build();
         Engine.LoadScene(typeof(StateManager).Assembly);
+        // GameRuleController shuffles the spawn points by fresh Guids, which no seed repeats. Once
+        // the scripts have started, each Matching start (after the game's own handler) shuffles them
+        // again from the seeded Random, so a run repeats.
+        UniRx.ObservableExtensions.Subscribe(StateManager.Init.OnEnd, _ =>
+            UniRx.ObservableExtensions.Subscribe(StateManager.Matching.OnStart, __ => ReshuffleSpawnPoints()));
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -151,6 +156,18 @@ static class Program
                 break;
         }
         return true;
+    }
+
+    static void ReshuffleSpawnPoints()
+    {
+        var f = typeof(GameRuleController).GetField("shuffledSpawnPoints", BindingFlags.NonPublic | BindingFlags.Instance);
+        var points = ((Transform[])f.GetValue(GameRuleController.Instance)).OrderBy(t => t.GetSiblingIndex()).ToArray();
+        for (int i = points.Length - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            (points[i], points[j]) = (points[j], points[i]);
+        }
+        f.SetValue(GameRuleController.Instance, points);
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);

@@ -307,7 +307,7 @@ static class Scene
         Go("newSkinIcon", page.transform);
         Go<Image>("PremiumRibbon", page.transform).gameObject.SetActive(false);
         var colour = Go("ColorSelectButtonPrefab", skin.transform, active: false);
-        Btn("CancelButton", wrap, skin.OnClickCancelButton);
+        Named(Btn("CancelButton", wrap, skin.OnClickCancelButton).gameObject, "Skin");
         Set(skin, ("wrap", wrap), ("SkinSelectButtonPrefab", page.transform),
             ("ColorSelectButtonPrefab", Fill(colour.AddComponent<EffectButton>())),
             ("SelectSkinButton", Btn("SelectSkinButton", wrap, skin.OnClickSelectSekinButton)),

@@ -12,8 +12,8 @@ public class SnowBall : MonoBehaviour
 {
     [SerializeField] private float rollSpeed = 12f;
     // Acceleration per unit of size, applied by the hit character in one physics frame.
-    [SerializeField] private float blowPower = 200f;
-    [SerializeField] private float liftPower = 150f;
+    [SerializeField] private float blowPower = 150f;
+    [SerializeField] private float liftPower = 100f;
     [SerializeField] private float fallLimitY = -10f;
     [SerializeField] private float crashEffectTime = 1f;
 
@@ -70,9 +70,13 @@ public class SnowBall : MonoBehaviour
         FollowAnchor();
     }
 
+    /// <summary>
+    /// The snow picked up grows with the distance and the ball's width, so the size grows like the
+    /// square root of the distance: a ball of 0.6 at ratio 0.2 is 1.5 after 10 units, 2 after 20.
+    /// </summary>
     public void UpdateSize(float distance)
     {
-        Size += distance * SizeUpRatio;
+        Size = Mathf.Sqrt(Size * Size + distance * SizeUpRatio);
         transform.localScale = Vector3.one * Size;
     }
 

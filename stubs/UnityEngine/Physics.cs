@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Physics (plain, headless): gravity, Raycast and the step the engine runs
 // once per frame after FixedUpdate. Bodies fall, slide with a little ground friction and are pushed
 // out of solid colliders (world axis-aligned boxes and spheres; box rotation is ignored).
+// Colliders are found through an x/z grid rebuilt each step, so ~100 bodies and ~1000 static boxes stay cheap.
 // OnTriggerEnter / OnCollisionEnter go to both sides once when two colliders begin to touch.
 using System;
 using System.Collections.Generic;
@@ -14,14 +15,18 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         const float Margin = 0.01f;     // solid colliders this close still count as touching
         const float StepUp = 0.1f;      // a box this little inside a lower box is lifted onto it
-        const float Friction = 0.6f, RollingFriction = 0.05f;
+        const float Friction = 0.6f;    // ground friction (deceleration = Friction * |gravity|)
+        const float Cell = 4f;          // grid cell (world units, x/z) for finding nearby colliders
         static readonly Vector2 gravity2D = new Vector2(0f, -9.81f);
 
         static readonly List<Collider> colliders = new List<Collider>();
         static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         static readonly List<Rigidbody2D> bodies2D = new List<Rigidbody2D>();
-        static readonly List<Collider> active = new List<Collider>(), attached = new List<Collider>();
-        static readonly Dictionary<Rigidbody, (Vector3 velocity, float friction)> moving = new Dictionary<Rigidbody, (Vector3, float)>(ReferenceEqualityComparer.Instance);
+        // Rebuilt once a frame (and at each step): live colliders, those on bodies, and a grid of them.
+        static readonly List<Collider> active = new List<Collider>(), attached = new List<Collider>(), big = new List<Collider>();
+        static readonly Dictionary<long, List<Collider>> grid = new Dictionary<long, List<Collider>>();
+        static readonly List<Collider> near = new List<Collider>();
+        static int builtFrame = -1, query;
         static readonly HashSet<Pair> ignored = new HashSet<Pair>();
         static readonly int[] layerIgnore = new int[32];
         static HashSet<Pair> touching = new HashSet<Pair>(), touchingNext = new HashSet<Pair>();
@@ -45,17 +50,21 @@ namespace UnityEngine
             => Raycast(origin, direction, out _, maxDistance, layerMask);
 
         // Triggers are hit too; a collider that holds the origin is not hit (as in Unity).
+        // Which colliders are live is taken once a frame; colliders on bodies are measured afresh.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default;
             var dir = direction.normalized;
             if (dir.magnitude < 0.5f) return false;
+            if (builtFrame != Time.frameCount) Build();
+            var end = origin + dir * Math.Min(maxDistance, 1e4f);
+            Near(Vector3.Min(origin, end), Vector3.Max(origin, end));
             float best = maxDistance;
             bool found = false;
-            foreach (var c in colliders)
+            foreach (var c in near)
             {
-                if (c == null || !c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.gameObject.Live) continue;
-                if (c.stamp != Time.frameCount || c.body != null) Refresh(c);
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.enabled || c.destroyed) continue;
+                if (c.body != null) c.ComputeBounds();
                 if (!RayHit(c, origin, dir, best, out var t, out var n)) continue;
                 best = t;
                 found = true;
@@ -66,82 +75,106 @@ namespace UnityEngine
 
         public static void Simulate(float dt)
         {
-            colliders.RemoveAll(c => c == null);
             bodies.RemoveAll(b => b == null);
             bodies2D.RemoveAll(b => b == null);
             Simulate2D(dt);
 
             // Integrate velocities and positions of the moving (non-kinematic) bodies.
-            moving.Clear();
             foreach (var b in bodies)
             {
-                if (b.isKinematic || !b.gameObject.Live) { b.pendingAccel = b.pendingDv = Vector3.zero; continue; }
+                b.moving = !b.isKinematic && b.gameObject.Live;
+                b.onGround = false;
                 var v = b.velocity + (b.pendingAccel + (b.useGravity ? gravity : Vector3.zero)) * dt + b.pendingDv;
                 b.pendingAccel = b.pendingDv = Vector3.zero;
+                if (!b.moving) { b.stepVelocity = Vector3.zero; continue; }
                 if (b.drag > 0f) v = v * Math.Max(0f, 1f - b.drag * dt);
-                b.velocity = v;
-                if (v.magnitude > 0f) b.transform.position += v * dt;
-                moving[b] = (v, 0f);
+                b.velocity = b.stepVelocity = v;
+                if (v.sqrMagnitude > 0f) b.transform.position += v * dt;
             }
+            Build();
 
-            active.Clear();
-            attached.Clear();
-            foreach (var c in colliders)
-            {
-                if (!c.enabled || !c.gameObject.Live) continue;
-                Refresh(c);
-                active.Add(c);
-                if (c.body != null) attached.Add(c);
-            }
-
-            // Push moving bodies out of the solid colliders they went into.
-            foreach (var c in attached)
-            {
-                if (c.isTrigger || !moving.ContainsKey(c.body)) continue;
-                foreach (var o in active)
-                {
-                    if (o.isTrigger || o.body == c.body || !Overlap(c, o, 0f) || Ignored(c, o)) continue;
-                    Penetration(c, o, out var n, out var depth);
-                    if (depth > 0f) Separate(c, o, n, depth);
-                }
-            }
-            foreach (var kv in moving)
-            {
-                if (kv.Value.friction <= 0f) continue;
-                var b = kv.Key;
-                var v = b.velocity;
-                var flat = new Vector3(v.x, 0f, v.z);
-                float speed = flat.magnitude, slow = kv.Value.friction * gravity.magnitude * dt;
-                if (speed > 0f) b.velocity = new Vector3(0f, v.y, 0f) + flat * (Math.Max(0f, speed - slow) / speed);
-            }
-
-            // Pairs that touch now; those that did not touch last step get the Enter messages.
+            // Push moving bodies out of the solid colliders they went into, and note every pair that
+            // touches (at least one side on a body; solid pairs need a moving body).
             touchingNext.Clear();
             var enters = new List<(Collider a, Collider b, bool trigger)>();
             foreach (var c in attached)
             {
-                foreach (var o in active)
+                Near(c.min - Vector3.one * Margin, c.max + Vector3.one * Margin);
+                foreach (var o in near)
                 {
-                    if (o.body == c.body) continue;
+                    if (ReferenceEquals(o.body, c.body) || !Overlap(c, o, Margin)) continue;
                     bool trigger = c.isTrigger || o.isTrigger;
-                    if (!trigger && !moving.ContainsKey(c.body) && (o.body == null || !moving.ContainsKey(o.body))) continue;
-                    float margin = trigger ? 0f : Margin;
-                    if (!Overlap(c, o, margin) || Ignored(c, o)) continue;
-                    Penetration(c, o, out _, out var depth);
-                    if (trigger ? depth <= 0f : depth <= -margin) continue;
+                    if (!trigger && !c.body.moving && (o.body == null || !o.body.moving)) continue;
+                    if (Ignored(c, o)) continue;
+                    Penetration(c, o, out var n, out var depth);
+                    if (trigger ? depth <= 0f : depth <= -Margin) continue;
+                    if (!trigger && c.body.moving && depth > 0f) Separate(c, o, n, depth);
                     var p = new Pair(c, o);
                     if (touchingNext.Add(p) && !touching.Contains(p)) enters.Add((c, o, trigger));
                 }
             }
             (touching, touchingNext) = (touchingNext, touching);
 
+            // A body resting on something brakes its sliding.
+            foreach (var b in bodies)
+            {
+                if (!b.moving || !b.onGround) continue;
+                var v = b.velocity;
+                var flat = new Vector3(v.x, 0f, v.z);
+                float speed = flat.magnitude, slow = Friction * gravity.magnitude * dt;
+                if (speed > 0f) b.velocity = new Vector3(0f, v.y, 0f) + flat * (Math.Max(0f, speed - slow) / speed);
+            }
+
             foreach (var (a, b, trigger) in enters)
             {
-                var rel = VelocityOf(a) - VelocityOf(b);
+                var rel = (b.body != null ? b.body.stepVelocity : Vector3.zero) - (a.body != null ? a.body.stepVelocity : Vector3.zero);
                 Send(a, b, trigger, rel);
                 Send(b, a, trigger, rel * -1f);
             }
         }
+
+        // Live colliders, their world boxes and owners, and the x/z grid; huge ones are kept apart.
+        static void Build()
+        {
+            builtFrame = Time.frameCount;
+            colliders.RemoveAll(c => c == null);
+            active.Clear(); attached.Clear(); big.Clear();
+            foreach (var list in grid.Values) list.Clear();
+            foreach (var c in colliders)
+            {
+                if (!c.enabled || !c.gameObject.Live) continue;
+                c.body = c.attachedRigidbody;
+                c.ComputeBounds();
+                active.Add(c);
+                if (c.body != null) attached.Add(c);
+                int x0 = CellOf(c.min.x), x1 = CellOf(c.max.x), z0 = CellOf(c.min.z), z1 = CellOf(c.max.z);
+                if (((long)x1 - x0 + 1) * ((long)z1 - z0 + 1) > 64) { big.Add(c); continue; }
+                for (int x = x0; x <= x1; x++)
+                    for (int z = z0; z <= z1; z++)
+                    {
+                        if (!grid.TryGetValue(Key(x, z), out var list)) grid[Key(x, z)] = list = new List<Collider>();
+                        list.Add(c);
+                    }
+            }
+        }
+
+        // Fills `near` with each live collider whose grid cells meet the box [min, max] once.
+        static void Near(Vector3 min, Vector3 max)
+        {
+            near.Clear();
+            int x0 = CellOf(min.x), x1 = CellOf(max.x), z0 = CellOf(min.z), z1 = CellOf(max.z);
+            if (((long)x1 - x0 + 1) * ((long)z1 - z0 + 1) > 256) { near.AddRange(active); return; }
+            query++;
+            near.AddRange(big);
+            for (int x = x0; x <= x1; x++)
+                for (int z = z0; z <= z1; z++)
+                    if (grid.TryGetValue(Key(x, z), out var list))
+                        foreach (var c in list)
+                            if (c.query != query) { c.query = query; near.Add(c); }
+        }
+
+        static int CellOf(float v) => (int)Math.Clamp(Math.Floor(v / Cell), -1e6, 1e6);
+        static long Key(int x, int z) => (long)x * 73856093L ^ (long)z * 19349663L;
 
         static void Simulate2D(float dt)
         {
@@ -159,15 +192,6 @@ namespace UnityEngine
             }
         }
 
-        static void Refresh(Collider c)
-        {
-            c.body = c.attachedRigidbody;
-            c.ComputeBounds();
-            c.stamp = Time.frameCount;
-        }
-
-        static Vector3 VelocityOf(Collider c) => c.body != null && moving.TryGetValue(c.body, out var m) ? m.velocity : Vector3.zero;
-
         static void Send(Collider self, Collider other, bool trigger, Vector3 relativeVelocity)
         {
             if (self == null || !self.gameObject.Live) return;
@@ -180,11 +204,11 @@ namespace UnityEngine
         }
 
         // Moves c's body (and o's, when it moves too, by mass share) apart along n and removes the
-        // approaching part of their velocity. A contact from below brakes the body on the ground.
+        // approaching part of their velocity. A contact from below puts the body on the ground.
         static void Separate(Collider c, Collider o, Vector3 n, float depth)
         {
             var a = c.body;
-            var b = o.body != null && moving.ContainsKey(o.body) ? o.body : null;
+            var b = o.body != null && o.body.moving ? o.body : null;
             float share = b == null ? 1f : b.mass / (a.mass + b.mass);
             Move(a, n * (depth * share));
             if (b != null) Move(b, n * (-depth * (1f - share)));
@@ -200,9 +224,8 @@ namespace UnityEngine
                     b.velocity += n * (j / b.mass);
                 }
             }
-            float mu = c is SphereCollider ? RollingFriction : Friction;
-            if (n.y > 0.5f) moving[a] = (moving[a].velocity, Math.Max(moving[a].friction, mu));
-            if (b != null && n.y < -0.5f) moving[b] = (moving[b].velocity, Math.Max(moving[b].friction, o is SphereCollider ? RollingFriction : Friction));
+            if (n.y > 0.5f) a.onGround = true;
+            if (b != null && n.y < -0.5f) b.onGround = true;
         }
 
         static void Move(Rigidbody body, Vector3 d)

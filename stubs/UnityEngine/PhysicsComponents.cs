@@ -18,6 +18,9 @@ namespace UnityEngine
         public Vector3 angularVelocity;
         // Forces wait for the next physics step, as in Unity.
         [NonSerialized] internal Vector3 pendingAccel, pendingDv;
+        // Per-step state used by Physics: moved this step, its velocity before contacts, resting on something.
+        [NonSerialized] internal bool moving, onGround;
+        [NonSerialized] internal Vector3 stepVelocity;
 
         public Rigidbody() { Physics.Register(this); }
 
@@ -48,7 +51,7 @@ namespace UnityEngine
         [NonSerialized] internal Vector3 min, max, wc;
         [NonSerialized] internal float wr;
         [NonSerialized] internal Rigidbody body;
-        [NonSerialized] internal int stamp = -1;
+        [NonSerialized] internal int query;
 
         protected Collider() { Physics.Register(this); }
 
