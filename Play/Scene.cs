@@ -168,7 +168,7 @@ static class Scene
     // below.
     static void Fields()
     {
-        var sizes = new[] { (cols: 5, rows: 5, cell: 5f), (cols: 6, rows: 4, cell: 5f), (cols: 4, rows: 4, cell: 6f) };
+        var sizes = new[] { (cols: 8, rows: 8, cell: 5f), (cols: 9, rows: 7, cell: 5f), (cols: 7, rows: 7, cell: 6f) };
         var fields = new List<Field>();
         for (int n = 0; n < sizes.Length; n++)
         {

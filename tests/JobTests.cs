@@ -1,0 +1,174 @@
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    // One test a job (PLAN.md's list), each through the start as a user runs it.
+    public class JobTests
+    {
+        readonly Game game = new Game();
+
+        [Fact]
+        public void StartShowsTheTitle()
+        {
+            game.Preset("DefaultKVS", "{\"PlayerName\": \"Yuki\"}");
+            var o = game.Run("wait 1", "state", "screen");
+            Assert.Contains("state: Title", o);
+            Assert.Contains("PlayerNameField: \"Yuki\"", o);
+            Assert.Contains("textStartButton: START", o);
+            Assert.Contains("TournamentTimer: Open now!", o);
+            Assert.Contains("textGetLifeSaver: Get a Life Saver", o);
+            Assert.Contains("[VipButton]", o);
+            Assert.Contains("[NoAdsButton]", o);
+        }
+
+        [Fact]
+        public void NicknameIsSavedAndSent()
+        {
+            var o = game.Run("wait 1", "type PlayerNameField Alice");
+            Assert.Contains("Analytics: name_collection player_name=Alice", o);
+            Assert.Equal("Alice", (string)game.Save("DefaultKVS")["PlayerName"]);
+            Assert.Contains("PlayerNameField: \"Alice\"", game.Run("wait 1", "screen"));
+        }
+
+        [Fact]
+        public void MatchPlaysToTheResult()
+        {
+            var o = game.Run("wait 1", "click StartButton", "wait 1", "screen", "drag 100 -300 2", "wait 60", "state");
+            var states = Game.Lines(o).Where(l => l.StartsWith("state: ")).ToArray();
+            Assert.Equal(new[] { "state: Title", "state: Matching", "state: CountDown", "state: Game" }, states.Take(4));
+            Assert.Contains(states[4], new[] { "state: Lose", "state: Success" });
+            Assert.Equal("state: Result", states[5]);
+            Assert.Contains("textReady: READY", o);
+            Assert.Matches(@"Analytics: game_result play_count=1 sec=\d+ kill=\d+ order=\d+", o);
+        }
+
+        [Fact]
+        public void ResultDoublesExpAndContinuesToTheTitle()
+        {
+            var o = game.Run("wait 1", "click StartButton", "wait 70", "screen", "click DoubleExpButton", "click NextButton",
+                "wait 1", "state");
+            var add = Game.Lines(o).Where(l => l.StartsWith("add exp : ")).ToArray();
+            var exp = int.Parse(add[0].Split('(', ')')[1]);
+            Assert.Contains($"ExpText: +{exp} EXP", o);
+            Assert.Contains("orderText: 10th", o);
+            Assert.Contains("Ads: reward video double_exp watched", o);
+            Assert.Equal($"add exp : {exp} -({exp})> {2 * exp}", add[1]);
+            Assert.Contains("Ads: interstitial ad_of_continue shown", o);
+            Assert.EndsWith("state: Title\nTitle", o.Replace("\r", "").TrimEnd());
+            Assert.Equal(2 * exp, (int)game.Save("DefaultKVS")["Exp"]);
+        }
+
+        [Fact]
+        public void RouletteSpinsAfterAnAdAndGrantsItsReward()
+        {
+            var o = game.Run("wait 1", "click StartButton", "wait 70", "click RouletteButton", "screen", "click SpinButton",
+                "wait 6", "state");
+            Assert.Contains("state: Roulette", o);
+            Assert.Contains("textSpinButton: Spin", o);
+            Assert.Contains("Ads: reward video spin_roulette watched", o);
+            var add = Game.Lines(o).Where(l => l.StartsWith("add exp : ")).ToArray();
+            Assert.Matches(@"-\((100|200|500|1000)\)>", add[1]);
+            Assert.EndsWith("Title", o.TrimEnd());
+        }
+
+        [Fact]
+        public void ExtraLifeRescuesOneFall()
+        {
+            string[] match = { "click StartButton", "wait 3", "drag 0 -600 5", "wait 3", "state" };
+            var without = new Game().Run(new[] { "wait 1" }.Concat(match).ToArray());
+            Assert.EndsWith("Result", without.TrimEnd());
+            var with = game.Run(new[] { "wait 1", "click PreviousRewardButton", "wait 1" }.Concat(match)
+                .Concat(new[] { "drag 0 600 6", "wait 3", "state" }).ToArray());
+            Assert.Contains("Ads: reward video extend_life watched", with);
+            Assert.Contains("\nGame\n", with.Replace("\r", ""));
+            Assert.EndsWith("Result", with.TrimEnd());
+        }
+
+        [Fact]
+        public void SkinsArePickedAndSelected()
+        {
+            var o = game.Run("wait 1", "click SkinButton", "wait 1", "swipe scrollSnap -600", "screen", "swipe scrollSnap 600",
+                "click ColorSelectButtonPrefab(Clone) 3", "click SelectSkinButton", "wait 1", "state");
+            Assert.Contains("descriptionText: Win first place", o);
+            Assert.Contains("ratioText: 0 / 1", o);
+            Assert.EndsWith("Title", o.TrimEnd());
+            Assert.Equal("default", (string)game.Save("UserSkin")["selected.Character"]);
+            Assert.NotNull(game.Save("SkinManagerSetting")["selectedColor"]);
+        }
+
+        [Fact]
+        public void HiddenNinjaUnlocksItsSkinOnce()
+        {
+            var o = game.Run("wait 1", "click TitleLogoButton", "wait 5", "screen");
+            Assert.Contains("Achievement: findHiddenButton achieved", o);
+            Assert.Contains("ActivePopup.textHeader: New skin unlocked!", o);
+            var again = game.Run("wait 1", "click TitleLogoButton", "wait 5");
+            Assert.DoesNotContain("findHiddenButton achieved", again);
+        }
+
+        [Fact]
+        public void ExpRaisesTheRankWithAPopupOnTheTitle()
+        {
+            game.Preset("DefaultKVS", "{\"Exp\": 9}");
+            var o = game.Run("wait 1", "click StartButton", "wait 70", "click NextButton", "wait 3", "screen");
+            Assert.Contains("add exp : 9 -(", o);
+            Assert.Contains("Bronze 2", o);
+            Assert.Equal(1, (int)game.Save("DefaultKVS")["Rank"]);
+        }
+
+        [Fact]
+        public void StatisticsShowElevenRecords()
+        {
+            var o = game.Run("wait 1", "click OpenStatisticsButton", "wait 1", "screen", "click BackButton", "wait 1", "state");
+            Assert.Equal(11, Game.Lines(o).Count(l => l.StartsWith("Key: ")));
+            Assert.Contains("Value: Bronze 1", o);
+            Assert.EndsWith("Title", o.TrimEnd());
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndChangeTheLanguage()
+        {
+            var o = game.Run("wait 1", "click OpenSettingButton", "click VibrationToggle", "click BatterySaverToggle",
+                "click LanguageChinese", "click SettingBackButton", "wait 1", "state");
+            Assert.Contains("Vibration: enabled=False", o);
+            Assert.EndsWith("Title", o.TrimEnd());
+            var again = game.Run("wait 1", "screen");
+            Assert.Contains("textStartButton: 开始", again);
+            Assert.Contains("Vibration: enabled=False", again);
+        }
+
+        [Fact]
+        public void DebugKeysShiftOnlyWhereTheTableAllows()
+        {
+            var o = game.Run("wait 1", "key Z", "state", "click StartButton", "key Z", "state", "wait 1", "key X", "state");
+            var shown = Game.Lines(o).Where(l => l == "Title" || l == "Game").ToArray();
+            Assert.Equal(new[] { "Title", "Game", "Game" }, shown);
+        }
+
+        [Fact]
+        public void TournamentLossEndsTheDayUntilARewardAdRestartsIt()
+        {
+            var o = game.Run("wait 1", "click TournamentButton", "wait 1", "screen", "click PlayButton", "wait 70",
+                "click NextButton", "wait 1", "click TournamentButton", "wait 1", "screen", "click RestartButton", "wait 1", "screen");
+            Assert.Contains("RoundText: Round 1/5", o);
+            Assert.Contains("Analytics: tournament_start round=1", o);
+            Assert.Contains("Analytics: tournament_end round=1 victory=False", o);
+            Assert.Contains("StatusText: Knocked out. Try again tomorrow!", o);
+            Assert.Contains("Ads: reward video restart_tournament watched", o);
+            Assert.EndsWith("[PlayButton]\n[TournamentBackButton]\ntextTournamentBackButton: Back", o.Replace("\r", "").TrimEnd());
+        }
+
+        [Fact]
+        public void VipPurchaseIsAnsweredUnpaid()
+        {
+            var o = game.Run("wait 1", "click VipButton", "wait 1", "screen", "click VipStartButton", "click NoAdsButton",
+                "click VipCloseButton", "wait 1", "screen");
+            Assert.Contains("textVipStartButton: Start Premium", o);
+            Assert.Contains("Purchase: snowballio-vip not completed (unpaid)", o);
+            Assert.Contains("Purchase: snowballio-noads not completed (unpaid)", o);
+            Assert.DoesNotContain("[VipCloseButton]", o.Substring(o.LastIndexOf("Purchase:")));
+            Assert.False((bool)game.Save("__HyperCommonAchievement._SyncLocker")["OrderedDefault.Vip"]);
+        }
+    }
+}
