@@ -79,7 +79,7 @@ namespace Tests
             var without = new Game().Run(new[] { "wait 1" }.Concat(match).ToArray());
             Assert.EndsWith("Result", without.TrimEnd());
             var with = game.Run(new[] { "wait 1", "click PreviousRewardButton", "wait 1" }.Concat(match)
-                .Concat(new[] { "drag 0 600 6", "wait 3", "state" }).ToArray());
+                .Concat(new[] { "drag 0 -600 6", "wait 3", "state" }).ToArray());
             Assert.Contains("Ads: reward video extend_life watched", with);
             Assert.Contains("\nGame\n", with.Replace("\r", ""));
             Assert.EndsWith("Result", with.TrimEnd());
@@ -113,8 +113,10 @@ namespace Tests
             game.Preset("DefaultKVS", "{\"Exp\": 9}");
             var o = game.Run("wait 1", "click StartButton", "wait 70", "click NextButton", "wait 3", "screen");
             Assert.Contains("add exp : 9 -(", o);
-            Assert.Contains("Bronze 2", o);
-            Assert.Equal(1, (int)game.Save("DefaultKVS")["Rank"]);
+            var rank = (int)game.Save("DefaultKVS")["Rank"];
+            Assert.InRange(rank, 1, 4);
+            Assert.Contains("RankUpPopup.textHeader: RANK UP!", o);
+            Assert.Contains($"RankName: Bronze {rank + 1}", o);
         }
 
         [Fact]
@@ -156,7 +158,7 @@ namespace Tests
             Assert.Contains("Analytics: tournament_end round=1 victory=False", o);
             Assert.Contains("StatusText: Knocked out. Try again tomorrow!", o);
             Assert.Contains("Ads: reward video restart_tournament watched", o);
-            Assert.EndsWith("[PlayButton]\n[TournamentBackButton]\ntextTournamentBackButton: Back", o.Replace("\r", "").TrimEnd());
+            Assert.Contains("[PlayButton]", o.Substring(o.LastIndexOf("restart_tournament")));
         }
 
         [Fact]

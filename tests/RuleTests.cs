@@ -128,11 +128,11 @@ namespace Tests
         public void RouletteCancelShowsAnInterstitialUnlessARewardAdWasWatched()
         {
             string[] result = { "wait 1", "click StartButton", "wait 70" };
-            var plain = new Game().Run(result.Concat(new[] { "click RouletteButton", "click CancelButton", "wait 1", "state" }).ToArray());
+            var plain = new Game().Run(result.Concat(new[] { "click RouletteButton", "click Roulette.CancelButton", "wait 1", "state" }).ToArray());
             Assert.Contains("Ads: interstitial ad_of_cancel_reward_roulette shown", plain);
             Assert.EndsWith("Title", plain.TrimEnd());
 
-            var rewarded = new Game().Run(result.Concat(new[] { "click DoubleExpButton", "click RouletteButton", "click CancelButton", "wait 1", "state" }).ToArray());
+            var rewarded = new Game().Run(result.Concat(new[] { "click DoubleExpButton", "click RouletteButton", "click Roulette.CancelButton", "wait 1", "state" }).ToArray());
             Assert.DoesNotContain("ad_of_cancel_reward_roulette", rewarded);
             Assert.EndsWith("Title", rewarded.TrimEnd());
         }
