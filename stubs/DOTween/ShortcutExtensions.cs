@@ -10,38 +10,26 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         // A tween from the value get() has at start to end (start + end when SetRelative).
-        internal static Tweener To(UnityEngine.Object target, float duration, Func<float> get, Action<float> set, float end)
+        static Tweener To<T>(UnityEngine.Object target, float duration, Func<T> get, Action<T> set, T end,
+            Func<T, T, T> add, Func<T, T, float, T> lerp)
         {
             var t = new Tweener(target, duration);
             t.begin = () =>
             {
-                float s = get(), e = t.relative ? s + end : end;
-                return k => set(k == 1f ? e : s + (e - s) * k);
+                T s = get(), e = t.relative ? add(s, end) : end;
+                return k => set(k == 1f ? e : lerp(s, e, k));
             };
             return t;
         }
 
-        internal static Tweener To(UnityEngine.Object target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 end)
-        {
-            var t = new Tweener(target, duration);
-            t.begin = () =>
-            {
-                Vector3 s = get(), e = t.relative ? s + end : end;
-                return k => set(k == 1f ? e : s + (e - s) * k);
-            };
-            return t;
-        }
+        internal static Tweener To(UnityEngine.Object target, float duration, Func<float> get, Action<float> set, float end) =>
+            To(target, duration, get, set, end, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
 
-        internal static Tweener To(UnityEngine.Object target, float duration, Func<Color> get, Action<Color> set, Color end)
-        {
-            var t = new Tweener(target, duration);
-            t.begin = () =>
-            {
-                Color s = get(), e = t.relative ? s + end : end;
-                return k => set(k == 1f ? e : s + (e - s) * k);
-            };
-            return t;
-        }
+        internal static Tweener To(UnityEngine.Object target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 end) =>
+            To(target, duration, get, set, end, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+
+        internal static Tweener To(UnityEngine.Object target, float duration, Func<Color> get, Action<Color> set, Color end) =>
+            To(target, duration, get, set, end, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
 
         public static Tweener DOScale(this Transform t, float endValue, float duration) =>
             To(t, duration, () => t.localScale, v => t.localScale = v, new Vector3(endValue, endValue, endValue));
