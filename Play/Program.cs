@@ -145,10 +145,6 @@ static class Program
                     else if (c is Button b) Console.WriteLine($"[{b.name}]");
                 }
                 break;
-            case "where": // TEMP
-                foreach (var b in UnityEngine.Object.FindObjectsOfType<BallHolderController>())
-                    Console.WriteLine($"{b.PlayerName} pos={b.transform.position} dead={b.isDead} ball={b.heldBall?.Size} scale={b.transform.localScale.x} vel={b.GetComponent<Rigidbody>().velocity}");
-                break;
             case "quit":
                 return false;
             default:

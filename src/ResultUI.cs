@@ -127,7 +127,7 @@ public class ResultUI : MonoBehaviour
     void FillRow(BallHolderController p)
     {
         // The ranking lists contestants in the order they finished, the first one out last.
-        int place = GameRuleController.Instance.PlayerNum - ScoreManager.Instance.OrderOfName.ToList().IndexOf(p);
+        int place = GameRuleController.Instance.PlayerNum - ScoreManager.Instance.OrderOfName.ToList().FindIndex(x => ReferenceEquals(x, p));
         if (place < 1 || rows.Count < place) return;
 
         var row = rows[place - 1];

@@ -51,7 +51,13 @@ namespace Tests
             var add = Game.Lines(o).Where(l => l.StartsWith("add exp : ")).ToArray();
             var exp = int.Parse(add[0].Split('(', ')')[1]);
             Assert.Contains($"ExpText: +{exp} EXP", o);
-            Assert.Contains("orderText: 10th", o);
+            // CalcExp: 10, 10 a kill, and the place's share.
+            var played = System.Text.RegularExpressions.Regex.Match(o, @"kill=(\d+) order=(\d+)");
+            int kills = int.Parse(played.Groups[1].Value), place = int.Parse(played.Groups[2].Value);
+            Assert.Equal(10 + 10 * kills + (place < 9 ? new[] { 100, 100, 50, 30, 20, 15, 10, 5, 3 }[place] : 1), exp);
+            // Everyone out before the player has a named row below the player's.
+            for (int row = place + 1; row <= 10; row++)
+                Assert.Matches($@"orderText: {ResultUI.NumToOrderText(row)}\nOrder.playerName: \S+", o.Replace("\r", ""));
             Assert.Contains("Ads: reward video double_exp watched", o);
             Assert.Equal($"add exp : {exp} -({exp})> {2 * exp}", add[1]);
             Assert.Contains("Ads: interstitial ad_of_continue shown", o);

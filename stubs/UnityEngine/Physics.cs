@@ -86,7 +86,8 @@ namespace UnityEngine
                 b.onGround = false;
                 var v = b.velocity + (b.pendingAccel + (b.useGravity ? gravity : Vector3.zero)) * dt + b.pendingDv;
                 b.pendingAccel = b.pendingDv = Vector3.zero;
-                if (!b.moving) { b.stepVelocity = Vector3.zero; continue; }
+                // A kinematic body keeps no velocity (as in Unity), so it rests when it turns dynamic again.
+                if (!b.moving) { b.stepVelocity = Vector3.zero; if (b.isKinematic) b.velocity = Vector3.zero; continue; }
                 if (b.drag > 0f) v = v * Math.Max(0f, 1f - b.drag * dt);
                 b.velocity = b.stepVelocity = v;
                 if (v.sqrMagnitude > 0f) b.transform.position += v * dt;
