@@ -65,7 +65,6 @@ public class ResultUI : MonoBehaviour
         {
             shown = false;
             ResultRoot.SetActive(false);
-            foreach (var row in rows) row.Reset();
         });
 
         // Contestants still in the game when the result opens are filled in as they finish.

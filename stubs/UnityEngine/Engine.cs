@@ -145,11 +145,7 @@ namespace UnityEngine
         // The object stopped being live: OnDisable through its hierarchy, and its coroutines stop.
         internal static void OnDeactivated(GameObject g)
         {
-            foreach (var c in g.components.ToArray())
-            {
-                if (c.enabledCalled) { c.enabledCalled = false; Call(Messages.Of(c.GetType()).OnDisable, c); }
-                if (c is MonoBehaviour mb) mb.StopAllCoroutines();
-            }
+            foreach (var c in g.components.ToArray()) Disable(c);
             foreach (var ch in g.transform.children.ToArray()) if (ch.gameObject.m_ActiveSelf) OnDeactivated(ch.gameObject);
         }
 
