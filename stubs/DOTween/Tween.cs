@@ -1,7 +1,7 @@
 // Stand-in for DOTween's Tween, Tweener, Sequence and TweenCallback, plus the frame-loop runner
 // that advances tweens (DOTween's own update loop). Tweens advance on Engine.OnFrame by
 // Time.deltaTime (DelayedCall with ignoreTimeScale by the unscaled frame step), starting with the
-// frame after the one they were made in, so a 0.6 s tween ends exactly 0.6 s of Time.time later.
+// frame after the one they were made in, so a 0.6 s tween ends exactly 0.6 s of game time later.
 // The start value is taken when the tween starts (after its delay); at the end the exact end
 // value is set, then OnComplete runs. A tween whose target Object is destroyed is dropped silently.
 using System;

@@ -2,7 +2,7 @@
 // MainThreadDispatcher): pending actions that come due after a number of frames or an amount of
 // scaled game time, checked on Engine.OnFrame. No threads, no wall clock.
 // The frame in which an action is scheduled does not count, so an action scheduled in frame N
-// for 2 frames runs in frame N+2, and one for 1 s runs when Time.time has grown by 1 s.
+// for 2 frames runs in frame N+2, and one for 1 s runs when game time has grown by 1 s.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -6,7 +6,7 @@ using System;
 
 namespace UniRx
 {
-    public class Subject<T> : IObservable<T>, IObserver<T>
+    public class Subject<T> : IObservable<T>
     {
         IObserver<T>[] observers = new IObserver<T>[0];
         bool stopped;
@@ -15,15 +15,6 @@ namespace UniRx
         {
             if (stopped) return;
             foreach (var o in observers) o.OnNext(value);
-        }
-
-        public void OnError(Exception error)
-        {
-            if (stopped) return;
-            stopped = true;
-            var list = observers;
-            observers = new IObserver<T>[0];
-            foreach (var o in list) o.OnError(error);
         }
 
         public void OnCompleted()

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's coroutine types (plain, headless): Coroutine, YieldInstruction, WaitForSeconds,
-// WaitUntil/WaitWhile, CustomYieldInstruction. The Engine's frame loop runs them.
+// WaitUntil, CustomYieldInstruction. The Engine's frame loop runs them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,32 +12,20 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new();
-        internal bool done, realtime;
+        internal bool done;
         internal int resumeFrame;
         internal double resumeAt;
         internal Coroutine waitFor, waiter;
         internal CustomYieldInstruction waitInstr;
-        readonly IEnumerator first;
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; first = routine; stack.Push(routine); }
-        internal bool Runs(IEnumerator routine) => ReferenceEquals(first, routine);
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
     }
 
-    // Scaled time (Time.time).
+    // Scaled time (Engine.time).
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal readonly float m_Seconds;
-        public WaitForSecondsRealtime(float time) { m_Seconds = time; }
-        public override bool keepWaiting => false; // the Engine waits on unscaled time itself
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -52,12 +40,5 @@ namespace UnityEngine
         readonly Func<bool> m_Predicate;
         public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
         public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
     {
         public const float FrameStep = 0.02f;
         public static event Action OnFrame;
-        // Every exception thrown by a script message or coroutine (also logged, and the loop goes on, like Unity).
-        public static readonly List<Exception> Exceptions = new();
 
         internal static bool sceneLoaded;
         internal static double time, unscaledTime;
@@ -209,7 +207,6 @@ namespace UnityEngine
 
         static void Report(Exception e)
         {
-            Exceptions.Add(e);
             Debug.LogError($"{e.GetType().Name}: {e.Message}\n{e.StackTrace}");
         }
 
@@ -229,7 +226,7 @@ namespace UnityEngine
                 if (co.done) continue;
                 if (co.owner.destroyed || !co.owner.m_GameObject.activeInHierarchy) { co.done = true; continue; }
                 if (Time.frameCount < co.resumeFrame) continue;
-                if (co.resumeAt > (co.realtime ? unscaledTime : time) + 1e-5) continue;
+                if (co.resumeAt > time + 1e-5) continue;
                 if (co.waitFor != null && !co.waitFor.done) continue;
                 if (co.waitInstr != null && Keep(co, co.waitInstr)) continue;
                 co.waitFor = null; co.waitInstr = null; co.resumeAt = 0;
@@ -265,12 +262,11 @@ namespace UnityEngine
                 }
                 switch (top.Current)
                 {
-                    case WaitForSeconds w: co.resumeAt = time + w.m_Seconds; co.realtime = false; co.resumeFrame = Time.frameCount + 1; return;
-                    case WaitForSecondsRealtime w: co.resumeAt = unscaledTime + w.m_Seconds; co.realtime = true; co.resumeFrame = Time.frameCount + 1; return;
+                    case WaitForSeconds w: co.resumeAt = time + w.m_Seconds; co.resumeFrame = Time.frameCount + 1; return;
                     case CustomYieldInstruction y: if (Keep(co, y)) { co.waitInstr = y; co.resumeFrame = Time.frameCount + 1; return; } continue;
                     case Coroutine other: if (other.done) continue; co.waitFor = other; other.waiter = co; co.resumeFrame = Time.frameCount + 1; return;
                     case IEnumerator inner: co.stack.Push(inner); continue;
-                    default: co.resumeFrame = Time.frameCount + 1; return; // null, WaitForEndOfFrame, anything else: next frame
+                    default: co.resumeFrame = Time.frameCount + 1; return; // null, anything else: next frame
                 }
             }
         }

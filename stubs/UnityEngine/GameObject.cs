@@ -15,12 +15,7 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool withTransform)
         {
             this.name = name;
@@ -71,8 +66,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type) && m_Transform != null && m_Transform.GetType() == type) return m_Transform;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             if (Live && Engine.sceneLoaded) Engine.Awaken(c);
@@ -81,7 +75,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c)) return c; return null; }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t) l.Add(t); return l.ToArray(); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -99,35 +92,13 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t) l.Add(t);
             foreach (var ch in m_Transform.children) ch.gameObject.CollectInChildren(l, includeInactive);
         }
-        public T GetComponentInParent<T>(bool includeInactive = false)
-        {
-            for (var tr = m_Transform; tr != null; tr = tr.m_Parent)
-                if (includeInactive || tr.gameObject.activeInHierarchy) { var t = tr.gameObject.GetComponent<T>(); if (t != null) return t; }
-            return default;
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (var tr = m_Transform; tr != null; tr = tr.m_Parent)
-                if (includeInactive || tr.gameObject.activeInHierarchy) foreach (var c in tr.gameObject.components) if (c is T t) l.Add(t);
-            return l.ToArray();
-        }
 
         // Calls the named method on every enabled component of this object that has it.
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!activeInHierarchy) return;
             foreach (var c in components.ToArray())
                 if (!c.destroyed && Engine.IsEnabled(c)) Engine.Send(c, methodName, value);
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (var o in Engine.all) if (o is GameObject g && g.name == name && Engine.Findable(g, false)) return g;
-            return null;
         }
     }
 
@@ -139,20 +110,11 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject.m_Transform;
         public override string name { get => m_GameObject.name; set => m_GameObject.name = value; }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-        public bool CompareTag(string t) => m_GameObject.tag == t;
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -170,7 +132,6 @@ namespace UnityEngine
                 else if (!value && enabledCalled) { enabledCalled = false; Engine.Send(this, "OnDisable"); }
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -193,17 +154,11 @@ namespace UnityEngine
             return co;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routines == null) return;
-            foreach (var co in routines) if (co.Runs(routine)) co.done = true;
-        }
         public void StopAllCoroutines()
         {
             if (routines == null) return;
             foreach (var co in routines) co.done = true;
             routines.Clear();
         }
-        public static void print(object message) => Debug.Log(message);
     }
 }

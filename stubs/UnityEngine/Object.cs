@@ -16,7 +16,6 @@ namespace UnityEngine
         static int s_NextId;
 
         public virtual string name { get => m_Name; set => m_Name = value; }
-        public int GetInstanceID() => m_Id;
         public override string ToString() => $"{name} ({GetType().Name})";
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -29,8 +28,6 @@ namespace UnityEngine
         // ---- Destroy ----
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target) { }
 
         // ---- Find ----
         public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object
@@ -44,29 +41,13 @@ namespace UnityEngine
             foreach (var o in Engine.all) if (o is T t && Engine.Findable(o, includeInactive)) list.Add(t);
             return list.ToArray();
         }
-        public static Object FindObjectOfType(Type type, bool includeInactive = false)
-        {
-            foreach (var o in Engine.all) if (type.IsInstanceOfType(o) && Engine.Findable(o, includeInactive)) return o;
-            return null;
-        }
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive = false)
-        {
-            var list = new List<Object>();
-            foreach (var o in Engine.all) if (type.IsInstanceOfType(o) && Engine.Findable(o, includeInactive)) list.Add(o);
-            return list.ToArray();
-        }
 
         // ---- Instantiate ----
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, default);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, false, position, rotation);
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, default);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, default);
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Clone(original, parent, worldPositionStays, null, default);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays);
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion rot)
+        static Object Clone(Object original, Transform parent, bool worldStays)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -111,7 +92,6 @@ namespace UnityEngine
             Transform rt = root.transform, st = srcRoot.transform;
             if (parent == null || worldStays) { rt.m_LocalPosition = st.position; rt.m_LocalRotation = st.rotation; rt.m_LocalScale = st.lossyScale; }
             if (parent != null) rt.SetParentRaw(parent, worldStays);
-            if (pos.HasValue) { rt.position = pos.Value; rt.rotation = rot; }
             Engine.OnActivated(root);
             return (Object)map[original];
         }

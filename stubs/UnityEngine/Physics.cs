@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-        public const int DefaultRaycastLayers = ~(1 << 2);
         const float Margin = 0.01f;     // solid colliders this close still count as touching
         const float StepUp = 0.1f;      // a box this little inside a lower box is lifted onto it
         const float Friction = 0.6f;    // ground friction (deceleration = Friction * |gravity|)
@@ -27,31 +26,18 @@ namespace UnityEngine
         static readonly Dictionary<long, List<Collider>> grid = new Dictionary<long, List<Collider>>();
         static readonly List<Collider> near = new List<Collider>();
         static int builtFrame = -1, query;
-        static readonly HashSet<Pair> ignored = new HashSet<Pair>();
-        static readonly int[] layerIgnore = new int[32];
         static HashSet<Pair> touching = new HashSet<Pair>(), touchingNext = new HashSet<Pair>();
 
         internal static void Register(Collider c) => colliders.Add(c);
         internal static void Register(Rigidbody b) => bodies.Add(b);
         internal static void Register(Rigidbody2D b) => bodies2D.Add(b);
 
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
-        {
-            if (ignore) ignored.Add(new Pair(a, b)); else ignored.Remove(new Pair(a, b));
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { layerIgnore[layer1] |= 1 << layer2; layerIgnore[layer2] |= 1 << layer1; }
-            else { layerIgnore[layer1] &= ~(1 << layer2); layerIgnore[layer2] &= ~(1 << layer1); }
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
             => Raycast(origin, direction, out _, maxDistance, layerMask);
 
         // Triggers are hit too; a collider that holds the origin is not hit (as in Unity).
         // Which colliders are live is taken once a frame; colliders on bodies are measured afresh.
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
             var dir = direction.normalized;
@@ -65,10 +51,9 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.enabled || c.destroyed) continue;
                 if (c.body != null) c.ComputeBounds();
-                if (!RayHit(c, origin, dir, best, out var t, out var n)) continue;
+                if (!RayHit(c, origin, dir, best, out var t)) continue;
                 best = t;
                 found = true;
-                hitInfo = new RaycastHit { point = origin + dir * t, normal = n, distance = t, collider = c };
             }
             return found;
         }
@@ -84,12 +69,11 @@ namespace UnityEngine
             {
                 b.moving = !b.isKinematic && b.gameObject.Live;
                 b.onGround = false;
-                var v = b.velocity + (b.pendingAccel + (b.useGravity ? gravity : Vector3.zero)) * dt + b.pendingDv;
-                b.pendingAccel = b.pendingDv = Vector3.zero;
+                var v = b.velocity + (b.pendingAccel + (b.useGravity ? gravity : Vector3.zero)) * dt;
+                b.pendingAccel = Vector3.zero;
                 // A kinematic body keeps no velocity (as in Unity), so it rests when it turns dynamic again.
-                if (!b.moving) { b.stepVelocity = Vector3.zero; if (b.isKinematic) b.velocity = Vector3.zero; continue; }
-                if (b.drag > 0f) v = v * Math.Max(0f, 1f - b.drag * dt);
-                b.velocity = b.stepVelocity = v;
+                if (!b.moving) { if (b.isKinematic) b.velocity = Vector3.zero; continue; }
+                b.velocity = v;
                 if (v.sqrMagnitude > 0f) b.transform.position += v * dt;
             }
             Build();
@@ -106,7 +90,6 @@ namespace UnityEngine
                     if (ReferenceEquals(o.body, c.body) || !Overlap(c, o, Margin)) continue;
                     bool trigger = c.isTrigger || o.isTrigger;
                     if (!trigger && !c.body.moving && (o.body == null || !o.body.moving)) continue;
-                    if (Ignored(c, o)) continue;
                     Penetration(c, o, out var n, out var depth);
                     if (trigger ? depth <= 0f : depth <= -Margin) continue;
                     if (!trigger && c.body.moving && depth > 0f) Separate(c, o, n, depth);
@@ -128,9 +111,8 @@ namespace UnityEngine
 
             foreach (var (a, b, trigger) in enters)
             {
-                var rel = (b.body != null ? b.body.stepVelocity : Vector3.zero) - (a.body != null ? a.body.stepVelocity : Vector3.zero);
-                Send(a, b, trigger, rel);
-                Send(b, a, trigger, rel * -1f);
+                Send(a, b, trigger);
+                Send(b, a, trigger);
             }
         }
 
@@ -183,8 +165,8 @@ namespace UnityEngine
             {
                 if (b.simulated && b.gameObject.Live)
                 {
-                    b.velocity = b.velocity + (b.pendingForce * (1f / b.mass) + gravity2D * b.gravityScale) * dt;
-                    b.angularVelocity += b.pendingTorque / b.mass * dt * Mathf.Rad2Deg;
+                    b.velocity = b.velocity + (b.pendingForce + gravity2D) * dt;
+                    b.angularVelocity += b.pendingTorque * dt * Mathf.Rad2Deg;
                     b.position = b.position + b.velocity * dt;
                     if (b.angularVelocity != 0f) b.transform.Rotate(0f, 0f, b.angularVelocity * dt);
                 }
@@ -193,10 +175,10 @@ namespace UnityEngine
             }
         }
 
-        static void Send(Collider self, Collider other, bool trigger, Vector3 relativeVelocity)
+        static void Send(Collider self, Collider other, bool trigger)
         {
             if (self == null || !self.gameObject.Live) return;
-            object arg = trigger ? other : new Collision(other, relativeVelocity);
+            object arg = trigger ? other : new Collision(other);
             string message = trigger ? "OnTriggerEnter" : "OnCollisionEnter";
             self.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
             var rb = self.body;
@@ -204,13 +186,13 @@ namespace UnityEngine
                 rb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
 
-        // Moves c's body (and o's, when it moves too, by mass share) apart along n and removes the
+        // Moves c's body (and o's, when it moves too, half each) apart along n and removes the
         // approaching part of their velocity. A contact from below puts the body on the ground.
         static void Separate(Collider c, Collider o, Vector3 n, float depth)
         {
             var a = c.body;
             var b = o.body != null && o.body.moving ? o.body : null;
-            float share = b == null ? 1f : b.mass / (a.mass + b.mass);
+            float share = b == null ? 1f : 0.5f;
             Move(a, n * (depth * share));
             if (b != null) Move(b, n * (-depth * (1f - share)));
 
@@ -220,9 +202,9 @@ namespace UnityEngine
                 if (b == null) a.velocity -= n * rel;
                 else
                 {
-                    float j = rel / (1f / a.mass + 1f / b.mass);
-                    a.velocity -= n * (j / a.mass);
-                    b.velocity += n * (j / b.mass);
+                    float j = rel / 2f;
+                    a.velocity -= n * j;
+                    b.velocity += n * j;
                 }
             }
             if (n.y > 0.5f) a.onGround = true;
@@ -234,9 +216,6 @@ namespace UnityEngine
             body.transform.position += d;
             foreach (var c in attached) if (c.body == body) c.Shift(d);
         }
-
-        static bool Ignored(Collider a, Collider b)
-            => (layerIgnore[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0 || (ignored.Count > 0 && ignored.Contains(new Pair(a, b)));
 
         static bool Overlap(Collider a, Collider b, float m)
             => a.min.x <= b.max.x + m && b.min.x <= a.max.x + m && a.min.y <= b.max.y + m && b.min.y <= a.max.y + m
@@ -290,10 +269,9 @@ namespace UnityEngine
             if (dist <= best) { best = dist; n = normal; }
         }
 
-        static bool RayHit(Collider c, Vector3 o, Vector3 d, float maxDistance, out float t, out Vector3 n)
+        static bool RayHit(Collider c, Vector3 o, Vector3 d, float maxDistance, out float t)
         {
             t = 0f;
-            n = Vector3.zero;
             if (c is SphereCollider)
             {
                 var oc = o - c.wc;
@@ -303,7 +281,6 @@ namespace UnityEngine
                 if (disc < 0f) return false;
                 t = -b - (float)Math.Sqrt(disc);
                 if (t < 0f || t > maxDistance) return false;
-                n = (o + d * t - c.wc) / c.wr;
                 return true;
             }
             float tmin = float.NegativeInfinity, tmax = maxDistance;
@@ -317,11 +294,7 @@ namespace UnityEngine
                 }
                 float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
                 if (t1 > t2) (t1, t2) = (t2, t1);
-                if (t1 > tmin)
-                {
-                    tmin = t1;
-                    n = i == 0 ? new Vector3(-Math.Sign(di), 0, 0) : i == 1 ? new Vector3(0, -Math.Sign(di), 0) : new Vector3(0, 0, -Math.Sign(di));
-                }
+                if (t1 > tmin) tmin = t1;
                 tmax = Math.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }

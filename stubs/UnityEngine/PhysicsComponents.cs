@@ -5,36 +5,27 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Acceleration = 5 }
 
     public class Rigidbody : Component
     {
-        public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
         public bool useGravity = true;
         public bool isKinematic;
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         // Forces wait for the next physics step, as in Unity.
-        [NonSerialized] internal Vector3 pendingAccel, pendingDv;
-        // Per-step state used by Physics: moved this step, its velocity before contacts, resting on something.
+        [NonSerialized] internal Vector3 pendingAccel;
+        // Per-step state used by Physics: moved this step, resting on something.
         [NonSerialized] internal bool moving, onGround;
-        [NonSerialized] internal Vector3 stepVelocity;
 
         public Rigidbody() { Physics.Register(this); }
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             switch (mode)
             {
-                case ForceMode.Force: pendingAccel += force / mass; break;
                 case ForceMode.Acceleration: pendingAccel += force; break;
-                case ForceMode.Impulse: pendingDv += force / mass; break;
-                case ForceMode.VelocityChange: pendingDv += force; break;
             }
         }
 
@@ -113,22 +104,10 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; }
-        public Vector3 relativeVelocity { get; }
-        public Collision(Collider other, Vector3 relativeVelocity) { collider = other; this.relativeVelocity = relativeVelocity; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
+        public Collision(Collider other) { collider = other; }
     }
 
-    public struct RaycastHit
-    {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-    }
+    public struct RaycastHit { }
 
     // Integrated by Physics.Simulate while simulated: gravity, forces and spin, no shapes.
     public class Rigidbody2D : Component
@@ -136,8 +115,6 @@ namespace UnityEngine
         public bool simulated = true;
         public Vector2 velocity;
         public float angularVelocity;   // degrees per second
-        public float mass = 1f;
-        public float gravityScale = 1f;
         [NonSerialized] internal Vector2 pendingForce;
         [NonSerialized] internal float pendingTorque;
 

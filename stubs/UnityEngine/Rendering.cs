@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
@@ -15,11 +15,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public Color backgroundColor = Color.black;
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         // The first enabled camera that is active in the scene.
         public static Camera main
@@ -52,7 +48,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f;
     }
 
     public static class RenderSettings
@@ -63,52 +58,35 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<string, Color> m_Colors = new();
-        Dictionary<string, float> m_Floats = new();
 
         public Material() { name = "Material"; }
         public Material(Material source)
         {
             name = source.name;
             m_Colors = new Dictionary<string, Color>(source.m_Colors);
-            m_Floats = new Dictionary<string, float>(source.m_Floats);
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string propertyName, Color value) => m_Colors[propertyName] = value;
         public Color GetColor(string propertyName) => m_Colors.TryGetValue(propertyName, out var c) ? c : Color.white;
-        public void SetFloat(string propertyName, float value) => m_Floats[propertyName] = value;
-        public float GetFloat(string propertyName) => m_Floats.TryGetValue(propertyName, out var f) ? f : 0f;
-        public bool HasProperty(string propertyName) => true;
     }
 
     public class Renderer : Component
     {
         Material[] m_Materials = Array.Empty<Material>();
         [NonSerialized] bool m_Instanced; // a copy makes its own instances on first use of `materials`
-        public bool enabled = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-        public bool receiveShadows = true;
 
         public Material[] sharedMaterials
         {
             get => (Material[])m_Materials.Clone();
             set { m_Materials = (Material[])(value ?? Array.Empty<Material>()).Clone(); m_Instanced = false; }
         }
-        public Material sharedMaterial
-        {
-            get => m_Materials.Length > 0 ? m_Materials[0] : null;
-            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; m_Instanced = false; }
-        }
         // Like Unity: the first get gives this renderer its own copies of its shared materials.
         public Material[] materials
         {
             get { Instance(); return (Material[])m_Materials.Clone(); }
             set { sharedMaterials = value; m_Instanced = true; }
-        }
-        public Material material
-        {
-            get { Instance(); return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set { sharedMaterial = value; m_Instanced = true; }
         }
         void Instance()
         {
@@ -117,30 +95,14 @@ namespace UnityEngine
             for (int i = 0; i < m_Materials.Length; i++)
                 if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
         }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public class MeshRenderer : Renderer { }
 
-    public class TrailRenderer : Renderer
-    {
-        public float time = 5f, startWidth = 1f, endWidth = 1f;
-        public bool emitting = true;
-        public void Clear() { }
-    }
-
     public class ParticleSystem : Component
     {
-        [NonSerialized] bool m_Playing;
-        public bool playOnAwake = true;
-        public bool isPlaying => m_Playing;
-        public void Play() => Play(true);
-        public void Play(bool withChildren) { m_Playing = true; if (withChildren) foreach (var p in Children()) p.m_Playing = true; }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { m_Playing = false; if (withChildren) foreach (var p in Children()) p.m_Playing = false; }
-        public void Clear() { }
-        ParticleSystem[] Children() => GetComponentsInChildren<ParticleSystem>(true);
-        void Awake() { if (playOnAwake) m_Playing = true; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Sprite : Object

@@ -12,13 +12,11 @@ namespace HyperCasual.Store.Purchase
 {
     public class ProductInfo
     {
-        public string ProductId { get; }
         public decimal LocalizedPrice { get; }
         public string LocalizedPriceString { get; }
 
-        public ProductInfo(string productId, decimal localizedPrice, string localizedPriceString)
+        public ProductInfo(decimal localizedPrice, string localizedPriceString)
         {
-            ProductId = productId;
             LocalizedPrice = localizedPrice;
             LocalizedPriceString = localizedPriceString;
         }
@@ -30,7 +28,7 @@ namespace HyperCasual.Store.Purchase
 
         public bool HasProduct(string productId) => granted.Contains(productId);
 
-        public ProductInfo GetProductInfo(string productId) => new ProductInfo(productId, 99.99m, "$99.99");
+        public ProductInfo GetProductInfo(string productId) => new ProductInfo(99.99m, "$99.99");
 
         public void LoadProductInfo(string productId, Action<ProductInfo> onLoaded, Action<ProductInfo, object> onFailed)
         {

@@ -17,10 +17,8 @@ namespace UnityEngine.Events
         private List<Delegate> List => listeners ??= new List<Delegate>();
 
         protected void Add(Delegate d) { if (d != null) List.Add(d); }
-        protected void Remove(Delegate d) { List.Remove(d); }
-        public void RemoveAllListeners() { List.Clear(); }
 
-        // A snapshot, so listeners added or removed during Invoke do not disturb the loop.
+        // A snapshot, so listeners added during Invoke do not disturb the loop.
         protected Delegate[] Snapshot() => List.ToArray();
     }
 
@@ -28,7 +26,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (var d in Snapshot()) ((UnityAction)d)(); }
     }
 
@@ -36,7 +33,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (plain, headless): Graphic, MaskableGraphic, Image, Text, Selectable,
+// Stand-in for UnityEngine.UI (plain, headless): Graphic, Image, Text, Selectable,
 // Button and InputField as plain components holding their state. Nothing is drawn; the start reads
 // active Texts and Buttons and delivers clicks through the EventSystems handler interfaces.
 using System;
@@ -13,9 +13,7 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set => m_Color = value; }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         private Sprite m_Sprite;
         private float m_FillAmount = 1f;
@@ -23,13 +21,13 @@ namespace UnityEngine.UI
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp(value, 0f, 1f); }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         private string m_Text = "";
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         private bool m_Interactable = true;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
@@ -39,7 +37,6 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
@@ -49,7 +46,7 @@ namespace UnityEngine.UI
 
         // Not copied by Instantiate: every copy gets its own, empty event.
         [NonSerialized] private ButtonClickedEvent m_OnClick;
-        public ButtonClickedEvent onClick { get => m_OnClick ??= new ButtonClickedEvent(); set => m_OnClick = value; }
+        public ButtonClickedEvent onClick { get => m_OnClick ??= new ButtonClickedEvent(); }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -64,6 +61,6 @@ namespace UnityEngine.UI
         private string m_Text = "";
         [NonSerialized] private SubmitEvent m_OnEndEdit;
         public string text { get => m_Text; set => m_Text = value ?? ""; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit ??= new SubmitEvent(); set => m_OnEndEdit = value; }
+        public SubmitEvent onEndEdit { get => m_OnEndEdit ??= new SubmitEvent(); }
     }
 }
