@@ -88,17 +88,25 @@ static class Program
             }
             case "drag":
             {
+                // DX DY SECONDS, then optionally further points (each from the centre) that the
+                // mouse goes on to before the release.
                 var a = p.Length > 2 ? (p[1] + " " + p[2]).Split(' ', StringSplitOptions.RemoveEmptyEntries) : new[] { p[1] };
-                float dx = F(a[0]), dy = F(a[1]), sec = F(a[2]);
-                int frames = Math.Max(1, (int)Math.Ceiling(sec / Engine.FrameStep - 1e-4));
-                Input.SetMouse(true, Centre);
+                if (a.Length % 3 != 0) throw new FormatException("drag takes DX DY SECONDS, then more DX DY SECONDS");
+                var at = Centre;
+                Input.SetMouse(true, at);
                 Engine.Step();
-                for (int i = 1; i <= frames; i++)
+                for (int k = 0; k < a.Length; k += 3)
                 {
-                    Input.SetMouse(true, Centre + new Vector3(dx * i / frames, dy * i / frames, 0f));
-                    Engine.Step();
+                    var from = at;
+                    at = Centre + new Vector3(F(a[k]), F(a[k + 1]), 0f);
+                    int frames = Math.Max(1, (int)Math.Ceiling(F(a[k + 2]) / Engine.FrameStep - 1e-4));
+                    for (int i = 1; i <= frames; i++)
+                    {
+                        Input.SetMouse(true, from + (at - from) * i / frames);
+                        Engine.Step();
+                    }
                 }
-                Input.SetMouse(false, Centre + new Vector3(dx, dy, 0f));
+                Input.SetMouse(false, at);
                 Engine.Step();
                 break;
             }
@@ -148,7 +156,7 @@ static class Program
             case "quit":
                 return false;
             default:
-                Console.WriteLine($"unknown command '{p[0]}' (click NAME [N], type NAME TEXT, drag DX DY SECONDS, swipe NAME DX, key KEY, wait SECONDS, state, screen, quit)");
+                Console.WriteLine($"unknown command '{p[0]}' (click NAME [N], type NAME TEXT, drag DX DY SECONDS [DX DY SECONDS ...], swipe NAME DX, key KEY, wait SECONDS, state, screen, quit)");
                 break;
         }
         return true;

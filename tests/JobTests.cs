@@ -8,6 +8,10 @@ namespace Tests
     {
         readonly Game game = new Game();
 
+        // A session of typed commands kept beside the tests, as the README names it.
+        static string[] Session(string file) =>
+            System.IO.File.ReadAllLines(System.IO.Path.Combine(System.AppContext.BaseDirectory, file));
+
         [Fact]
         public void StartShowsTheTitle()
         {
@@ -155,15 +159,18 @@ namespace Tests
         }
 
         [Fact]
-        public void TournamentLossEndsTheDayUntilARewardAdRestartsIt()
+        public void TournamentWinMovesOnAndALossEndsTheDayUntilARewardAdRestartsIt()
         {
-            var o = game.Run("wait 1", "click TournamentButton", "wait 1", "screen", "click PlayButton", "wait 70",
+            var won = game.Run(Session("tournament-win.txt"));
+            Assert.Contains("Analytics: tournament_start round=1", won);
+            Assert.Contains("Analytics: tournament_end round=1 victory=True", won);
+            Assert.Contains("RoundText: Round 2/5", won);
+            var o = game.Run("wait 1", "click TournamentButton", "wait 1", "click PlayButton", "wait 70",
                 "click NextButton", "wait 1", "click TournamentButton", "wait 1", "screen", "click RestartButton", "wait 1", "screen");
-            Assert.Contains("RoundText: Round 1/5", o);
-            Assert.Contains("Analytics: tournament_start round=1", o);
-            Assert.Contains("Analytics: tournament_end round=1 victory=False", o);
+            Assert.Contains("Analytics: tournament_end round=2 victory=False", o);
             Assert.Contains("StatusText: Knocked out. Try again tomorrow!", o);
             Assert.Contains("Ads: reward video restart_tournament watched", o);
+            Assert.Contains("RoundText: Round 1/5", o.Substring(o.LastIndexOf("restart_tournament")));
             Assert.Contains("[PlayButton]", o.Substring(o.LastIndexOf("restart_tournament")));
         }
 
@@ -177,6 +184,19 @@ namespace Tests
             Assert.Contains("Purchase: snowballio-noads not completed (unpaid)", o);
             Assert.DoesNotContain("[VipCloseButton]", o.Substring(o.LastIndexOf("Purchase:")));
             Assert.False((bool)game.Save("__HyperCommonAchievement._SyncLocker")["OrderedDefault.Vip"]);
+        }
+
+        // Four matches lost by standing still; started again, the moves in first-place.txt win the
+        // fifth, and leaving Success asks for a rating.
+        [Fact]
+        public void RateIsRequestedAfterAFirstPlaceOnceThePlayCountIsReached()
+        {
+            string[] loss = { "click StartButton", "wait 60", "click NextButton", "wait 1" };
+            game.Run(new[] { "wait 1" }.Concat(Enumerable.Repeat(loss, 4).SelectMany(c => c)).ToArray());
+            var o = game.Run(Session("first-place.txt"));
+            Assert.Contains("state: Success", o);
+            Assert.Matches(@"game_result play_count=5 sec=\d+ kill=\d+ order=1", o);
+            Assert.Contains("Rate: rate dialog shown", o);
         }
     }
 }

@@ -136,37 +136,5 @@ namespace Tests
             Assert.DoesNotContain("ad_of_cancel_reward_roulette", rewarded);
             Assert.EndsWith("Title", rewarded.TrimEnd());
         }
-
-        // Job 14. A win can't be steered from the keyboard here, so this test builds the start's scene
-        // in this process and sends the enemies into the dead area once the match is on.
-        [Fact]
-        public void RateIsRequestedAfterAFirstPlaceOnceThePlayCountIsReached()
-        {
-            var game = new Game();
-            game.Preset("StageScore", "{\"stage0\": {\"playCount\": 4, \"bestScore\": 0, \"clearCount\": 0, \"failCount\": 4}}");
-            UnityEngine.Application.persistentDataPath = game.Data;
-            var log = new System.IO.StringWriter();
-            var console = Console.Out;
-            Console.SetOut(log);
-            try
-            {
-                Assembly.Load("Play").GetType("Scene").GetMethod("Build").Invoke(null, null);
-                UnityEngine.Engine.LoadScene(typeof(StateManager).Assembly);
-                UnityEngine.Engine.Run(1);
-                UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().First(b => b.name == "StartButton").onClick.Invoke();
-                UnityEngine.Engine.Run(4);
-                Assert.True(StateManager.Instance.NowStateIs(StateManager.Game));
-                foreach (var enemy in GameRuleController.Instance.ActiveEnemies.ToList())
-                    enemy.transform.position = new UnityEngine.Vector3(0f, -6f, 0f);
-                UnityEngine.Engine.Run(5);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.True(StateManager.Instance.NowStateIs(StateManager.Result));
-            Assert.Contains("order=1", log.ToString());
-            Assert.Contains("Rate: rate dialog shown", log.ToString());
-        }
     }
 }
