@@ -60,16 +60,8 @@ namespace DG.Tweening
 
         // Turns localRotation to the Euler angles endValue by the full difference, several whole
         // turns included (FastBeyond360, the one mode the game uses).
-        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode)
-        {
-            var tw = new Tweener(t, duration);
-            tw.begin = () =>
-            {
-                Vector3 s = t.localEulerAngles, e = tw.relative ? s + endValue : endValue;
-                return k => t.localRotation = Quaternion.Euler(k == 1f ? e : s + (e - s) * k);
-            };
-            return tw;
-        }
+        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode) =>
+            To(t, duration, () => t.localEulerAngles, v => t.localRotation = Quaternion.Euler(v), endValue);
 
         // Moves localPosition to endValue in a straight line while hopping numJumps times, each hop
         // a parabola jumpPower high. Returned as a Sequence, as DOTween does (linear by default).

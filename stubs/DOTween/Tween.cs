@@ -40,7 +40,11 @@ namespace DG.Tweening
             if (hasTarget && target == null) return false;
             elapsed += dt;
             if (elapsed < delay - 1e-4f) return true;
-            if (!started) Begin();
+            if (!started)
+            {
+                started = true;
+                apply = begin?.Invoke();
+            }
             if (elapsed >= delay + duration - 1e-4f)   // float steps may fall a hair short
             {
                 Finish();
@@ -50,15 +54,8 @@ namespace DG.Tweening
             return true;
         }
 
-        void Begin()
+        void Finish()
         {
-            started = true;
-            apply = begin?.Invoke();
-        }
-
-        internal void Finish()
-        {
-            if (!started) Begin();
             killed = true;
             apply?.Invoke(1f);
             onComplete?.Invoke();

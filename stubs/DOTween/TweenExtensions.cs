@@ -12,13 +12,8 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        // Stops the tween; with complete, first jumps it to its end and runs OnComplete.
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t.killed) return;
-            if (complete) t.Finish();
-            t.killed = true;
-        }
+        // Stops the tween where it is.
+        public static void Kill(this Tween t) => t.killed = true;
     }
 
     public static class DOVirtual
@@ -26,7 +21,7 @@ namespace DG.Tweening
         // Calls callback after delay seconds (unscaled time when ignoreTimeScale).
         public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
         {
-            var t = new Tweener(null, delay) { unscaled = ignoreTimeScale, ease = Ease.Linear };
+            var t = new Tweener(null, delay) { unscaled = ignoreTimeScale };
             t.onComplete = callback;
             return t;
         }

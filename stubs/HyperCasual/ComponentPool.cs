@@ -37,26 +37,13 @@ namespace HyperCasual
         // Fills the pool up to `count` inactive instances when subscribed, then emits once and completes.
         public IObservable<Unit> PreloadAsync(int count, int threshold)
         {
-            return new OnSubscribe(() =>
+            return new AnonymousObservable<Unit>(observer =>
             {
                 while (pool.Count < count) Return(UnityEngine.Object.Instantiate(prefab, parent));
-            });
-        }
-
-        class OnSubscribe : IObservable<Unit>, IDisposable
-        {
-            readonly Action work;
-            public OnSubscribe(Action work) { this.work = work; }
-
-            public IDisposable Subscribe(IObserver<Unit> observer)
-            {
-                work();
                 observer.OnNext(Unit.Default);
                 observer.OnCompleted();
-                return this;
-            }
-
-            public void Dispose() { }
+                return new Disposer(null);
+            });
         }
     }
 }

@@ -45,7 +45,6 @@ namespace HyperCasual.User.AchievementSystem
         protected void SaveAchievement(Achievement achievement)
         {
             store.Set(achievement.Group + "." + achievement.Key, achievement.IsAchieved);
-            store.Save();
         }
     }
 }
