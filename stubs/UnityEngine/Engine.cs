@@ -40,13 +40,9 @@ namespace UnityEngine
             foreach (var m in before) Call(m, null, null);
             sceneLoaded = true;
             for (int i = 0; i < all.Count; i++)
-                if (all[i] is Component c && !c.awoken && !c.destroyed && c.m_GameObject.Live) Awaken(c);
+                if (all[i] is Component c && !c.awoken && !c.destroyed && c.m_GameObject.activeInHierarchy) Awaken(c);
             foreach (var m in after) Call(m, null, null);
         }
-
-        // Marks a GameObject (and everything under it) as a prefab: outside the scene, it gets no messages and
-        // FindObjectsOfType skips it; Instantiate makes live copies. Call it before adding components once the scene is loaded.
-        public static void MakePrefab(GameObject go) => go.isPrefab = true;
 
         public static void Run(float seconds)
         {
@@ -65,7 +61,7 @@ namespace UnityEngine
             foreach (var c in starting)
             {
                 if (c.destroyed) continue;
-                if (!c.m_GameObject.Live || !IsEnabled(c)) { pendingStart.Add(c); continue; }
+                if (!c.m_GameObject.activeInHierarchy || !IsEnabled(c)) { pendingStart.Add(c); continue; }
                 c.started = true;
                 if (Call(Messages.Of(c.GetType()).Start, c) is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
             }
@@ -104,7 +100,7 @@ namespace UnityEngine
             if (o.destroyed) return false;
             var g = o as GameObject ?? (o as Component)?.m_GameObject;
             if (g == null) return true;
-            return g.InScene && (includeInactive || g.activeInHierarchy);
+            return includeInactive || g.activeInHierarchy;
         }
 
         internal static bool IsEnabled(Component c) => c is not Behaviour b || b.enabled;
@@ -124,16 +120,16 @@ namespace UnityEngine
 
         static void Enable(Component c)
         {
-            if (!c.destroyed && !c.enabledCalled && IsEnabled(c) && c.m_GameObject.Live) { c.enabledCalled = true; Call(Messages.Of(c.GetType()).OnEnable, c); }
+            if (!c.destroyed && !c.enabledCalled && IsEnabled(c) && c.m_GameObject.activeInHierarchy) { c.enabledCalled = true; Call(Messages.Of(c.GetType()).OnEnable, c); }
         }
 
         // The object just became live (active in the scene): Awake/OnEnable through its active hierarchy.
         internal static void OnActivated(GameObject g)
         {
-            if (!sceneLoaded || !g.Live) return;
+            if (!sceneLoaded || !g.activeInHierarchy) return;
             foreach (var c in g.components.ToArray())
             {
-                if (!g.Live) return;
+                if (!g.activeInHierarchy) return;
                 if (c.destroyed) continue;
                 if (!c.awoken) Awaken(c); else Enable(c);
             }
@@ -160,8 +156,7 @@ namespace UnityEngine
             if (o is GameObject g)
             {
                 var gos = new List<GameObject>();
-                void Collect(GameObject x) { gos.Add(x); foreach (var ch in x.transform.children) Collect(ch.gameObject); }
-                Collect(g);
+                Object.Collect(g, gos);
                 foreach (var x in gos) foreach (var c in x.components.ToArray()) Disable(c);
                 foreach (var x in gos) foreach (var c in x.components.ToArray()) if (c.awoken && !c.destroyed) Call(Messages.Of(c.GetType()).OnDestroy, c);
                 g.transform.m_Parent?.children.Remove(g.transform);

@@ -11,7 +11,6 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> components = new();
         [NonSerialized] internal Transform m_Transform;
         [NonSerialized] internal bool m_ActiveSelf = true;
-        [NonSerialized] internal bool isPrefab;
         public int layer;
         public string tag = "Untagged";
 
@@ -27,18 +26,15 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy);
-        // In the scene (not a prefab made with Engine.MakePrefab, nor a part of one).
-        internal bool InScene => !isPrefab && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.InScene);
-        internal bool Live => InScene && activeInHierarchy;
 
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
-            bool was = Live;
+            bool was = activeInHierarchy;
             m_ActiveSelf = value;
-            if (was != Live) { if (value) Engine.OnActivated(this); else Engine.OnDeactivated(this); }
+            if (was != activeInHierarchy) { if (value) Engine.OnActivated(this); else Engine.OnDeactivated(this); }
         }
 
         internal void Attach(Component c)
@@ -69,7 +65,7 @@ namespace UnityEngine
                 if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
-            if (Live && Engine.sceneLoaded) Engine.Awaken(c);
+            if (activeInHierarchy && Engine.sceneLoaded) Engine.Awaken(c);
             return c;
         }
 
@@ -127,7 +123,7 @@ namespace UnityEngine
             {
                 if (m_Enabled == value) return;
                 m_Enabled = value;
-                if (destroyed || !awoken || !m_GameObject.Live) return;
+                if (destroyed || !awoken || !m_GameObject.activeInHierarchy) return;
                 if (value && !enabledCalled) { enabledCalled = true; Engine.Send(this, "OnEnable"); }
                 else if (!value && enabledCalled) { enabledCalled = false; Engine.Send(this, "OnDisable"); }
             }

@@ -96,7 +96,7 @@ namespace UnityEngine
             return (Object)map[original];
         }
 
-        static void Collect(GameObject g, List<GameObject> list)
+        internal static void Collect(GameObject g, List<GameObject> list)
         {
             list.Add(g);
             foreach (var c in g.transform.children) Collect(c.gameObject, list);

@@ -67,7 +67,7 @@ namespace UnityEngine
             // Integrate velocities and positions of the moving (non-kinematic) bodies.
             foreach (var b in bodies)
             {
-                b.moving = !b.isKinematic && b.gameObject.Live;
+                b.moving = !b.isKinematic && b.gameObject.activeInHierarchy;
                 b.onGround = false;
                 var v = b.velocity + (b.pendingAccel + (b.useGravity ? gravity : Vector3.zero)) * dt;
                 b.pendingAccel = Vector3.zero;
@@ -116,7 +116,7 @@ namespace UnityEngine
             }
         }
 
-        // Live colliders, their world boxes and owners, and the x/z grid; huge ones are kept apart.
+        // Active colliders, their world boxes and owners, and the x/z grid; huge ones are kept apart.
         static void Build()
         {
             builtFrame = Time.frameCount;
@@ -125,7 +125,7 @@ namespace UnityEngine
             foreach (var list in grid.Values) list.Clear();
             foreach (var c in colliders)
             {
-                if (!c.enabled || !c.gameObject.Live) continue;
+                if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
                 c.body = c.attachedRigidbody;
                 c.ComputeBounds();
                 active.Add(c);
@@ -163,7 +163,7 @@ namespace UnityEngine
         {
             foreach (var b in bodies2D)
             {
-                if (b.simulated && b.gameObject.Live)
+                if (b.simulated && b.gameObject.activeInHierarchy)
                 {
                     b.velocity = b.velocity + (b.pendingForce + gravity2D) * dt;
                     b.angularVelocity += b.pendingTorque * dt * Mathf.Rad2Deg;
@@ -177,12 +177,12 @@ namespace UnityEngine
 
         static void Send(Collider self, Collider other, bool trigger)
         {
-            if (self == null || !self.gameObject.Live) return;
+            if (self == null || !self.gameObject.activeInHierarchy) return;
             object arg = trigger ? other : new Collision(other);
             string message = trigger ? "OnTriggerEnter" : "OnCollisionEnter";
             self.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
             var rb = self.body;
-            if (rb != null && rb.gameObject != self.gameObject && rb.gameObject.Live)
+            if (rb != null && rb.gameObject != self.gameObject && rb.gameObject.activeInHierarchy)
                 rb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
 

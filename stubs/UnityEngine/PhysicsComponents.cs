@@ -66,7 +66,6 @@ namespace UnityEngine
         internal abstract void ComputeBounds();
         internal void Shift(Vector3 d) { min += d; max += d; wc += d; }
 
-        protected static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         protected static Vector3 Abs(Vector3 a) => new Vector3(Math.Abs(a.x), Math.Abs(a.y), Math.Abs(a.z));
     }
 
@@ -79,8 +78,8 @@ namespace UnityEngine
         {
             var t = transform;
             var scale = t.lossyScale;
-            wc = t.position + t.rotation * Scale(center, scale);
-            var half = Abs(Scale(size, scale)) * 0.5f;
+            wc = t.position + t.rotation * Vector3.Scale(center, scale);
+            var half = Abs(Vector3.Scale(size, scale)) * 0.5f;
             min = wc - half; max = wc + half;
         }
     }
@@ -94,7 +93,7 @@ namespace UnityEngine
         {
             var t = transform;
             var s = Abs(t.lossyScale);
-            wc = t.position + t.rotation * Scale(center, t.lossyScale);
+            wc = t.position + t.rotation * Vector3.Scale(center, t.lossyScale);
             wr = radius * Math.Max(s.x, Math.Max(s.y, s.z));
             var r = new Vector3(wr, wr, wr);
             min = wc - r; max = wc + r;

@@ -17,17 +17,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float aspect => (float)Screen.width / Screen.height;
 
-        // The first enabled camera that is active in the scene.
-        public static Camera main
-        {
-            get
-            {
-                foreach (var o in Engine.all)
-                    if (o is Camera c && !c.destroyed && c.enabled && Engine.Findable(c, false)) return c;
-                return null;
-            }
-        }
-
         // Plain perspective projection onto the Screen size; z is the depth in front of the camera.
         public Vector3 WorldToScreenPoint(Vector3 p)
         {

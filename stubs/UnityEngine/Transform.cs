@@ -32,13 +32,13 @@ namespace UnityEngine
         {
             if (p == m_Parent) return;
             var g = gameObject;
-            bool was = g.Live;
+            bool was = g.activeInHierarchy;
             if (m_Parent != null) m_Parent.children.Remove(this);
             Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
             m_Parent = null;
             SetParentRaw(p, false);
             if (worldPositionStays) { position = pos; rotation = rot; SetLossyScale(scale); }
-            bool now = g.Live;
+            bool now = g.activeInHierarchy;
             if (was != now) { if (now) Engine.OnActivated(g); else Engine.OnDeactivated(g); }
         }
         // Attaches without messages; this must have no parent yet.
