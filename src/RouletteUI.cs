@@ -74,6 +74,7 @@ public class RouletteUI : MonoBehaviour
         StateManager.RouletteUI.OnEnd.Subscribe(_ =>
         {
             RouletteRoot.SetActive(false);
+            RankGauge.Instance.OnUpdateView(ScoreManager.Instance.Exp);
         });
 
         SpinButton.onClick.AddListener(() =>

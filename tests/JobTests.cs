@@ -73,13 +73,16 @@ namespace Tests
         public void RouletteSpinsAfterAnAdAndGrantsItsReward()
         {
             var o = game.Run("wait 1", "click StartButton", "wait 70", "click RouletteButton", "screen", "click SpinButton",
-                "wait 6", "state");
+                "wait 6", "state", "wait 30", "screen");
             Assert.Contains("state: Roulette", o);
             Assert.Contains("textSpinButton: Spin", o);
             Assert.Contains("Ads: reward video spin_roulette watched", o);
             var add = Game.Lines(o).Where(l => l.StartsWith("add exp : ")).ToArray();
             Assert.Matches(@"-\((100|200|500|1000)\)>", add[1]);
-            Assert.EndsWith("Title", o.TrimEnd());
+            Assert.Contains("\nTitle\n", o.Replace("\r", ""));
+            // The title's gauge climbs to the new exp, as a fresh start shows it.
+            string Gauge(string text) => string.Join("\n", Game.Lines(text).Where(l => l.StartsWith("nowExpText: ") || l.StartsWith("requreExpText: ")).TakeLast(2));
+            Assert.Equal(Gauge(game.Run("wait 1", "screen")), Gauge(o));
         }
 
         [Fact]
