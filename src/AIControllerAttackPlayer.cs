@@ -63,8 +63,7 @@ public class AIControllerAttackPlayer : AIControllerRandomWalk {
         
         if (Vector3.Dot(v, input.transform.forward) > rand) {
             character.Shoot();
+            UpdateIntervalTime = Random.Range(1f, 2.5f);
         }
-        
-        UpdateIntervalTime = Random.Range(1f, 2.5f);
     }
 }

@@ -170,10 +170,10 @@ public class AIControllerRandomWalk
                 timer = 0f;
             }
 
-            // Both branches apply leftTurn, so it turns the same way whichever side is open.
+            // Turns toward the side whose probe found ground, as the far probes do.
             if (leftPositive ^ rightPositive) {
                 if (!leftPositive) {
-                    input.Direction = leftTurn * input.Direction;
+                    input.Direction = rightTurn * input.Direction;
                 }
                 else {
                     input.Direction = leftTurn * input.Direction;

@@ -31,13 +31,10 @@ public class AdController : SingletonMonoBehaviour<AdController>
     }
     public void ShowInterstisialWhenCancelRewardInRoulette(System.Action action)
     {
-        // The interstitial is shown only when no reward ad has succeeded since this flag was last
-        // set. The flag is never reset to false outside this branch, so after any reward success
-        // this path always skips the ad.
+        // The interstitial is skipped once after a reward ad has succeeded; skipping clears the
+        // flag, so the next cancel shows it again.
         if(!ShowReward)
         {
-            ShowReward = false;
-
             SettingsObject<AdManager>.Instance.ShowInterstitialWithKey("ad_of_cancel_reward_roulette",
                 () =>
                 {
@@ -50,6 +47,8 @@ public class AdController : SingletonMonoBehaviour<AdController>
         }
         else
         {
+            ShowReward = false;
+
             action();
         }
     }

@@ -70,7 +70,7 @@ public class BallHolderController : MonoBehaviour
         StateManager.CountDown.OnStart.Subscribe(_ =>
         {
             Init();
-        });
+        }).AddTo(this);
 
         // The handler receives the victim's kill count and adds one for this kill, so beating a
         // character with 2 kills grows this one by (2+1)*0.5 = 1.5 in scale over 0.3 seconds.
@@ -110,7 +110,7 @@ public class BallHolderController : MonoBehaviour
             catch (Exception )
             {
             }
-        });
+        }).AddTo(this);
     }
 
     #region Status

@@ -92,11 +92,13 @@ public class Field : MonoBehaviour {
         transform.localScale = Vector3.one;
 
         foreach (var bc in BreakableParts) {
+            bc.DOKill();
             bc.localPosition = Vector3.zero;
             bc.localRotation = Quaternion.identity;
 
             // 見た目以外に色はColor1の色を変えているので変更したら戻していく.
             foreach (var mat in bc.GetComponent<MeshRenderer>().materials) {
+                mat.DOKill();
                 mat.color = Color.white;
             }
 

@@ -155,6 +155,7 @@ public class IngamePraisePopup : MonoBehaviour
             .OnComplete(() =>
             {
                 obj.gameObject.SetActive(false);
+                deactiveTweener = null;
             });
     }
 
@@ -169,6 +170,7 @@ public class IngamePraisePopup : MonoBehaviour
         defeatingOverrideTimer = 0;
         if (null != deactiveTweener)
             deactiveTweener.Kill();
+        deactiveTweener = null;
         currentBlowingEnemy = null;
         maxDistancePerOnce = 0;
     }

@@ -76,6 +76,7 @@ public class LightingController : SingletonMonoBehaviour<LightingController> {
         // the light.
         LPWater.SetColor("_SunColor", setting.SunColor);
         LPWater.SetColor("_Color", setting.SeaColor);
+        WheelTrail.SetColor("_Color", setting.WheelTrailColor);
         
         // 謎のオブジェクトのアクティブ切り替え
         Day.MiscObjecs.SetActive(setting == Day);

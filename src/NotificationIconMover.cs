@@ -36,8 +36,9 @@ public class NotificationIconMover : MonoBehaviour
         }
         else
         {
-            // Stopping the coroutine leaves a running tween in place, so scale is reset back to 1
-            // here.
+            // Stopping the coroutine leaves a running tween in place, so it is killed and scale is
+            // reset back to 1 here.
+            transform.DOKill();
             transform.localScale = Vector3.one;
         }
     }

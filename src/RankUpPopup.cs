@@ -155,7 +155,7 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
         transform.DOScale(0.2f, 0.5f).SetEase(Ease.InBack);
         // Shrinks toward the rank gauge so the icon appears to fly into it.
         transform.DOMove(RankGauge.Instance.transform.position, 0.5f).SetEase(Ease.InQuint);
-        BlindForRankUpView.DOFade(1, 0.5f).OnComplete(() =>
+        BlindForRankUpView.DOFade(0, 0.5f).OnComplete(() =>
         {
             BlindForRankUpView.gameObject.SetActive(false);
             gameObject.SetActive(false);

@@ -190,6 +190,12 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
             currentExp = CalcExp(KillPerOneGame, playerOrder);
             AddExp(currentExp);
 
+            // Counted here, once a match; later exp grants on the result screen do not count it.
+            if (playerOrder == 1)
+            {
+                RPTopCount.Value += 1;
+            }
+
             SaveScore();
 
 
@@ -382,12 +388,6 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
             rank++;
         }
         RPRank.Value = rank;
-
-        // This runs on every AddExp call while playerOrder is 1.
-        if (playerOrder == 1)
-        {
-            RPTopCount.Value += 1;
-        }
     }
 
 

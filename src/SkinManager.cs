@@ -154,5 +154,6 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager>
     {
         // Clears only the saved colour; the selected skin is kept elsewhere.
         kvs.Value.RemoveAll();
+        kvs.Value.Save();
     }
 }

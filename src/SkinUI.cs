@@ -245,6 +245,7 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
         // have drifted since the last close.
         scrollSnap.SetPagePosition(currentIndex);
 
+        wrap.DOKill();
         wrap.DOScaleY(1, 0.3f).SetEase(Ease.OutBack);
         
         bool thisSkinHasNoGauge = skinDataList[currentIndex].achievement == null;

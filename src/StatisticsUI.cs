@@ -48,6 +48,7 @@ public class StatisticsUI : MonoBehaviour
             SettingManager.Instance.isExistChanges = false;
 
             gameObject.SetActive(true);
+            Base.DOKill();
             Base.DOLocalMoveX(0, 0.5f).SetEase(Ease.OutBack);
             UpdateStatus();
 

@@ -120,7 +120,7 @@ public class UseSkinPopup : SingletonMonoBehaviour<UseSkinPopup>
     public void OnClickCloseButton()
     {
         transform.DOScale(0.2f, 0.3f).SetEase(Ease.InBack);
-        BlindForUseSkinPopup.DOFade(1, 0.3f).OnComplete(() =>
+        BlindForUseSkinPopup.DOFade(0, 0.3f).OnComplete(() =>
         {
             // The preview is destroyed before the next reserved skin builds its own.
             if (currentModelInstance != null)

@@ -24,10 +24,9 @@ public class VipManager : SingletonMonoBehaviour<VipManager>
         SettingsObject<PurchaseManager>.Instance.HasProduct(unityProductIdForVIP);
 
     /// <summary>
-    /// Runs before any scene loads, so it relies on the VipManager singleton already resolving at
-    /// that point.
+    /// Runs once the scene has loaded, so the VipManager and TitleUI singletons resolve.
     /// </summary>
-    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
     public static void InitSubscription()
     {
         SettingsObject<PurchaseManager>.Instance.LoadProductInfo

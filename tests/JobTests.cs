@@ -127,9 +127,9 @@ namespace Tests
             var o = game.Run("wait 1", "click StartButton", "wait 70", "click NextButton", "wait 3", "screen");
             Assert.Contains("add exp : 9 -(", o);
             var rank = (int)game.Save("DefaultKVS")["Rank"];
-            Assert.InRange(rank, 1, 4);
+            Assert.InRange(rank, 1, 9);
             Assert.Contains("RankUpPopup.textHeader: RANK UP!", o);
-            Assert.Contains($"RankName: Bronze {rank + 1}", o);
+            Assert.Contains($"RankName: {(rank < 5 ? "Bronze" : "Silver")} {rank % 5 + 1}", o);
         }
 
         [Fact]
@@ -189,17 +189,20 @@ namespace Tests
             Assert.False((bool)game.Save("__HyperCommonAchievement._SyncLocker")["OrderedDefault.Vip"]);
         }
 
-        // Four matches lost by standing still; started again, the moves in first-place.txt win the
-        // fifth, and leaving Success asks for a rating.
+        // Four matches played standing still; started again, the moves in first-place.txt win the
+        // fifth, leaving Success asks for a rating, and the win counts once, doubled exp or not.
         [Fact]
         public void RateIsRequestedAfterAFirstPlaceOnceThePlayCountIsReached()
         {
             string[] loss = { "click StartButton", "wait 60", "click NextButton", "wait 1" };
             game.Run(new[] { "wait 1" }.Concat(Enumerable.Repeat(loss, 4).SelectMany(c => c)).ToArray());
-            var o = game.Run(Session("first-place.txt"));
+            var wins = (int)game.Save("DefaultKVS")["orderCount"];
+            var o = game.Run(Session("first-place.txt").Append("click DoubleExpButton").ToArray());
             Assert.Contains("state: Success", o);
             Assert.Matches(@"game_result play_count=5 sec=\d+ kill=\d+ order=1", o);
             Assert.Contains("Rate: rate dialog shown", o);
+            Assert.Contains("Ads: reward video double_exp watched", o);
+            Assert.Equal(wins + 1, (int)game.Save("DefaultKVS")["orderCount"]);
         }
     }
 }

@@ -125,15 +125,19 @@ namespace Tests
         }
 
         [Fact]
-        public void RouletteCancelShowsAnInterstitialUnlessARewardAdWasWatched()
+        public void RouletteCancelShowsAnInterstitialUnlessARewardAdWasJustWatched()
         {
             string[] result = { "wait 1", "click StartButton", "wait 70" };
             var plain = new Game().Run(result.Concat(new[] { "click RouletteButton", "click Roulette.CancelButton", "wait 1", "state" }).ToArray());
             Assert.Contains("Ads: interstitial ad_of_cancel_reward_roulette shown", plain);
             Assert.EndsWith("Title", plain.TrimEnd());
 
-            var rewarded = new Game().Run(result.Concat(new[] { "click DoubleExpButton", "click RouletteButton", "click Roulette.CancelButton", "wait 1", "state" }).ToArray());
-            Assert.DoesNotContain("ad_of_cancel_reward_roulette", rewarded);
+            // The ad watched skips the next cancel's interstitial only.
+            string[] cancel = { "click RouletteButton", "click Roulette.CancelButton", "wait 1", "state" };
+            var rewarded = new Game().Run(result.Concat(new[] { "click DoubleExpButton" }).Concat(cancel).Concat(result.Skip(1)).Concat(cancel).ToArray());
+            var next = rewarded.LastIndexOf("state: Matching");
+            Assert.DoesNotContain("ad_of_cancel_reward_roulette", rewarded.Substring(0, next));
+            Assert.Contains("Ads: interstitial ad_of_cancel_reward_roulette shown", rewarded.Substring(next));
             Assert.EndsWith("Title", rewarded.TrimEnd());
         }
     }

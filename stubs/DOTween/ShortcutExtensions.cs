@@ -1,4 +1,4 @@
-// Stand-in for DOTween's ShortcutExtensions (Transform and Material shortcuts the game uses) and RotateMode.
+// Stand-in for DOTween's ShortcutExtensions (Transform and Material shortcuts and DOKill the game uses) and RotateMode.
 // snapping is accepted and ignored (the game always passes false).
 using System;
 using UnityEngine;
@@ -103,5 +103,10 @@ namespace DG.Tweening
 
         public static Tweener DOColor(this Material m, Color endValue, float duration) =>
             To(m, duration, () => m.color, c => m.color = c, endValue);
+
+        // Stop the tweens on a component (its shortcuts' target) or a material where they are.
+        public static int DOKill(this Component c) => TweenRunner.Kill(c);
+
+        public static int DOKill(this Material m) => TweenRunner.Kill(m);
     }
 }

@@ -94,5 +94,13 @@ namespace DG.Tweening
             }
             if (tweens.Count == 0) Engine.OnFrame -= Tick;
         }
+
+        // Stops every tween on target where it is; returns how many.
+        public static int Kill(UnityEngine.Object target)
+        {
+            var found = tweens.FindAll(t => !t.killed && ReferenceEquals(t.target, target));
+            foreach (var t in found) t.killed = true;
+            return found.Count;
+        }
     }
 }
