@@ -194,8 +194,8 @@ namespace Tests
         [Fact]
         public void RateIsRequestedAfterAFirstPlaceOnceThePlayCountIsReached()
         {
-            string[] loss = { "click StartButton", "wait 60", "click NextButton", "wait 1" };
-            game.Run(new[] { "wait 1" }.Concat(Enumerable.Repeat(loss, 4).SelectMany(c => c)).ToArray());
+            string[] standStill = { "click StartButton", "wait 60", "click NextButton", "wait 1" };
+            game.Run(new[] { "wait 1" }.Concat(Enumerable.Repeat(standStill, 4).SelectMany(c => c)).ToArray());
             var wins = (int)game.Save("DefaultKVS")["orderCount"];
             var o = game.Run(Session("first-place.txt").Append("click DoubleExpButton").ToArray());
             Assert.Contains("state: Success", o);
