@@ -45,23 +45,23 @@ public class AIControllerAttackPlayer : AIControllerRandomWalk {
             return;
         }
         
-        float rand;
+        float minFacingDot;
 
         // With the easy setting during the first 5 s, a dot above -0.7 lets it shoot at almost any
         // facing. After that it must face the player within about 18 degrees.
         if (ScoreManager.Instance.currentPlayTime < 5f &&
             SettingManager.Instance.EnableSontakuAI) {
-            rand = -0.7f;
+            minFacingDot = -0.7f;
         }
         else {
-            rand = 0.95f;
+            minFacingDot = 0.95f;
         }
 
-        var v =
+        var toPlayer =
             (GameRuleController.Instance.Player.transform.position
              - input.transform.position).normalized;
         
-        if (Vector3.Dot(v, input.transform.forward) > rand) {
+        if (Vector3.Dot(toPlayer, input.transform.forward) > minFacingDot) {
             character.Shoot();
             UpdateIntervalTime = Random.Range(1f, 2.5f);
         }

@@ -70,8 +70,8 @@ public class AIControllerRandomWalk
             * UnityEngine.Random.Range(0.2f, 1f);
     }
 
-    private readonly Quaternion leftTurn  = Quaternion.Euler(0f, 5f,  0f);
-    private          Quaternion rightTurn = Quaternion.Euler(0f, -5f, 0f);
+    private readonly Quaternion rightTurn = Quaternion.Euler(0f, 5f,  0f);
+    private          Quaternion leftTurn  = Quaternion.Euler(0f, -5f, 0f);
 
     float searchLength = 8f;
 
@@ -79,8 +79,7 @@ public class AIControllerRandomWalk
     /// 崩れる場合に飛び込もうとしないために進行方向にレイを伸ばす.
     /// </summary>
     protected void AvoidFalling() {
-        var dir = input.Direction;
-        if (dir.magnitude <= 0f) {
+        if (input.Direction.magnitude <= 0f) {
             return;
         }
 
@@ -91,10 +90,9 @@ public class AIControllerRandomWalk
         // Probes start 0.5 above the character and 2 units ahead. Each near probe then casts 1
         // unit down against solid ground only.
         var org = input.transform.position + Vector3.up * 0.5f + n * 2f;
-        var p2  = org + Vector3.down;
 
         bool
-            upwardPositive = Physics.Raycast(org + n * 3f, Vector3.down, out hit, 1f, normalMask),
+            frontPositive  = Physics.Raycast(org + n * 3f, Vector3.down, out hit, 1f, normalMask),
             leftPositive   = Physics.Raycast(org - input.transform.right * 3f, Vector3.down, out hit, 1f, normalMask),
             rightPositive  = Physics.Raycast(org + input.transform.right * 3f, Vector3.down, out hit, 1f, normalMask);
 
@@ -103,17 +101,17 @@ public class AIControllerRandomWalk
         Debug.DrawLine(org + input.transform.right * 3f, org + input.transform.right * 3f + Vector3.down, Color.red);
 
         // All three near probes missed, so it looks further out to choose a turn.
-        if (!upwardPositive && !leftPositive && !rightPositive) {
+        if (!frontPositive && !leftPositive && !rightPositive) {
             // 先の地面を探して正面が地面を見失ったら左右のどちらに障害物が多いか探して
             // その方向から逆に行かせることにする.
             bool
-                forwardPositive = Physics.Raycast(org + n * searchLength, Vector3.down, out hit, 10f, normalMask),
-                leftpositive    = Physics.Raycast(org - input.transform.right * 7f, Vector3.down, out hit,    10f, normalMask),
-                rightpositive   = Physics.Raycast(org + input.transform.right * 7f, Vector3.down, out hit, 10f, normalMask);
+                farForwardPositive = Physics.Raycast(org + n * searchLength, Vector3.down, out hit, 10f, normalMask),
+                farLeftPositive    = Physics.Raycast(org - input.transform.right * 7f, Vector3.down, out hit,    10f, normalMask),
+                farRightPositive   = Physics.Raycast(org + input.transform.right * 7f, Vector3.down, out hit, 10f, normalMask);
 
             // 正面に地面がなかったらもっと遠くを探す.
             // 限界値は越えないように調整.
-            if (!forwardPositive) {
+            if (!farForwardPositive) {
                 // searchLength grows each frame the far probe misses. It only shrinks, to no less
                 // than 4, once ground is found.
                 searchLength += 0.16f;
@@ -126,13 +124,13 @@ public class AIControllerRandomWalk
             }
 
             // 左右XOR
-            if (leftpositive ^ rightpositive) {
-                if (leftpositive) {
-                    input.Direction = leftTurn * input.Direction;
+            if (farLeftPositive ^ farRightPositive) {
+                if (farLeftPositive) {
+                    input.Direction = rightTurn * input.Direction;
                 }
 
-                if (rightpositive) {
-                    input.Direction = rightTurn * input.Direction;
+                if (farRightPositive) {
+                    input.Direction = leftTurn * input.Direction;
                 }
             }
 
@@ -154,29 +152,29 @@ public class AIControllerRandomWalk
         }
         else {
             // もし自分の進行方向に穴が開いていたら左右に逃げる.
-            if (!upwardPositive) {
-                var b = UnityEngine.Random.value < 0.5f;
+            if (!frontPositive) {
+                var turnLeft = UnityEngine.Random.value < 0.5f;
 
-                var o = input.Direction;
-                var a = o.x;
+                var turned = input.Direction;
+                var oldX = turned.x;
 
                 // Turns the direction 90 degrees to a random side and resets the timer, so the
                 // sidestep is not replaced at once.
-                o.x = (b ? -1 : 1) * o.z;
-                o.z = (b ? 1 : -1) * a;
+                turned.x = (turnLeft ? -1 : 1) * turned.z;
+                turned.z = (turnLeft ? 1 : -1) * oldX;
 
-                input.Direction = o;
+                input.Direction = turned;
 
                 timer = 0f;
             }
 
-            // Turns toward the side whose probe found ground, as the far probes do.
+            // Turns away from the side whose probe found ground, as the far probes do.
             if (leftPositive ^ rightPositive) {
                 if (!leftPositive) {
-                    input.Direction = rightTurn * input.Direction;
+                    input.Direction = leftTurn * input.Direction;
                 }
                 else {
-                    input.Direction = leftTurn * input.Direction;
+                    input.Direction = rightTurn * input.Direction;
                 }
             }
         }

@@ -49,7 +49,7 @@ public class AIInputWrapper : ISnowBallInput {
             } else {
                 // Base chance of a hunter: 0.4 outside a tournament, 0.1 in its early rounds and
                 // 0.5 after round 2.
-                var num = (
+                var attackPlayerChance = (
                     SingletonMonoBehaviour<TournamentManager>.Instance.isTournamentBattle
                         ? (SingletonMonoBehaviour<TournamentManager>.Instance.currentRound > 2
                             ? 0.5f
@@ -59,11 +59,11 @@ public class AIInputWrapper : ISnowBallInput {
                 if (SingletonMonoBehaviour<SettingManager>.Instance.EnableIndividualDifficulty) {
                     // With 0.4 as the base, a 0.5 victory rate and a magnification of 2, the
                     // chance is 0.4.
-                    num *= SingletonMonoBehaviour<ScoreManager>.Instance.VictoryRate
+                    attackPlayerChance *= SingletonMonoBehaviour<ScoreManager>.Instance.VictoryRate
                            * SingletonMonoBehaviour<SettingManager>.Instance.AttackPlayerAiMagnification;
                 }
 
-                if (UnityEngine.Random.value < num) {
+                if (UnityEngine.Random.value < attackPlayerChance) {
                     type = AiType.AttackPlayer;
                 } else {
                     type = AiType.RandomWalk;
