@@ -58,7 +58,7 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
         requreExpText.text = (req - prevReq).ToString();
         // Progress within the current rank; e.g. prevReq 100, req 300, exp 150 gives 50/200 =
         // 0.25.
-        float ratio = (float)now / (float)(req - prevReq);
+        float ratio = (float)now / (req - prevReq);
         gauge.fillAmount = ratio;
         rankIcon.sprite = RankIcons.Instance.GetImageFromIdx(rank);
         mythicRank.gameObject.SetActive(RankIcons.Instance.IsMythic(rank));
@@ -96,7 +96,7 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
             int now = (int)currentExp - prevReq;
             nowExpText.text = now.ToString();
             requreExpText.text = (req - prevReq).ToString();
-            float ratio = (currentExp - (float)prevReq) / (float)(req - prevReq);
+            float ratio = (currentExp - prevReq) / (req - prevReq);
             gauge.fillAmount = ratio;
 
             yield return null;
@@ -105,10 +105,8 @@ public class RankGauge : SingletonMonoBehaviour<RankGauge>
         // Snaps to the exact target so the frame-step overshoot is not left on the gauge.
         currentExp = nextExp;
 
-        int _now = (int)currentExp - prevReq;
-        nowExpText.text = _now.ToString();
+        nowExpText.text = ((int)currentExp - prevReq).ToString();
         requreExpText.text = (req - prevReq).ToString();
-        float _ratio = (currentExp - (float)prevReq) / (float)(req - prevReq);
-        gauge.fillAmount = _ratio;
+        gauge.fillAmount = (currentExp - prevReq) / (req - prevReq);
     }
 }

@@ -26,7 +26,7 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
     /// <summary>
     /// Holds the rank to show after ranking up. Zero means there is nothing pending.
     /// </summary>
-    int rankUpFlag;
+    int pendingRank;
     Vector3 iconDefPos;
 
     // Start is called before the first frame update
@@ -49,7 +49,7 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
         });
         // This only records the rank. The popup opens later, when the title state starts.
         ScoreManager.Instance.OnUpdateRank.Subscribe(SetRankUpView);
-        rankUpFlag = 0;
+        pendingRank = 0;
     }
 
     /// <summary>
@@ -58,13 +58,13 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
     /// <param name="nextRank">ランクアップ後のランク</param>
     public void SetRankUpView(int nextRank)
     {
-        rankUpFlag = nextRank;
+        pendingRank = nextRank;
     }
 
     public bool ShouldOpen()
     {
         // Rank zero counts as nothing pending, so a rank-up to rank 0 never opens the popup.
-        return rankUpFlag > 0;
+        return pendingRank > 0;
     }
 
     /// <summary>
@@ -74,10 +74,10 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
     public void Open()
     {
         gameObject.SetActive(true);
-        StartCoroutine(RankUpAnimation(rankUpFlag));
+        StartCoroutine(RankUpAnimation(pendingRank));
         // Cleared after the coroutine has taken its copy, so each reported rank-up is shown only
         // once.
-        rankUpFlag = 0;
+        pendingRank = 0;
     }
 
     string MakeRankName(int rank)
@@ -85,8 +85,8 @@ public class RankUpPopup : SingletonMonoBehaviour<RankUpPopup>
         // Five ranks share one name, and ranks past the end of the name table reuse the last name.
         // For example, rank 12 gives RankNames[2] and number 3.
         string name = LangLocalizer.Loc("common.rank." + ScoreManager.RankNames[Mathf.Min(rank / 5, ScoreManager.RankNames.Length - 1)]);
-        int num = RankIcons.Instance.IsMythic(rank) ? RankIcons.Instance.MythicRankFromRank(rank) : (rank % 5 + 1);
-        return $"{name} {num}";
+        int rankNumber = RankIcons.Instance.IsMythic(rank) ? RankIcons.Instance.MythicRankFromRank(rank) : (rank % 5 + 1);
+        return $"{name} {rankNumber}";
     }
 
     IEnumerator RankUpAnimation(int nextRank)

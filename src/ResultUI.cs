@@ -32,8 +32,8 @@ public class ResultUI : MonoBehaviour
     /// </summary>
     public static string NumToOrderText(int order)
     {
-        int tens = order % 100;
-        if (11 <= tens && tens <= 13) return order + "th";
+        int lastTwoDigits = order % 100;
+        if (11 <= lastTwoDigits && lastTwoDigits <= 13) return order + "th";
         switch (order % 10)
         {
             case 1: return order + "st";

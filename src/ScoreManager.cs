@@ -210,19 +210,19 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
         });
 
 
-        GameRuleController.Instance.OnDeadPlayer += (player) =>
+        GameRuleController.Instance.OnDeadPlayer += (deadPlayer) =>
         {
-            if (player == this.player)
+            if (deadPlayer == player)
             {
                 // This is read before the player is added to the ranking, so it counts the players
                 // still alive. Example: 10 players with 3 already out gives 7th place.
                 playerOrder = GameRuleController.Instance.PlayerNum - ranking.Count;
             }
-            AddPlayerToOrder(player);
+            AddPlayerToOrder(deadPlayer);
         };
-        GameRuleController.Instance.OnWonPlayer += (enemy) =>
+        GameRuleController.Instance.OnWonPlayer += (winner) =>
         {
-            AddPlayerToOrder(enemy);
+            AddPlayerToOrder(winner);
         };
 
         player.OnKillPlayer += (_, __) =>
@@ -285,7 +285,6 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
 
     void UpdateVictoryRate(bool isVictory)
     {
-        var prevRate = VictoryRate;
         float value = isVictory ? 1 : 0;
 
         // While PlayCount is below the dilution count, alpha is 1 / PlayCount, so early matches

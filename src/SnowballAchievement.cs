@@ -50,7 +50,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         StateManager.Success.OnStart.DelayFrame(2).Subscribe(_ => aChamp.TryAchieving());
         // Progress is TopCount / 1, so any count of one or more gives a ratio of 1 or more;
         // callers see values above 1 unclamped.
-        aChamp.RegisterRatioFunc(()=>((int)score.TopCount)/1f);
+        aChamp.RegisterRatioFunc(()=>score.TopCount/1f);
         aChamp.RegisterRatioTextFunc(()=> $"{score.TopCount} / 1");
         aChamp.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -61,7 +61,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         // Each tier subscribes separately; one top-count update retries all six, and each passes
         // only when its own threshold is met.
         score.OnUpdateTopCount.Subscribe(_ => aChampx10.TryAchieving());
-        aChampx10.RegisterRatioFunc(()=>((int)score.TopCount)/10f);
+        aChampx10.RegisterRatioFunc(()=>score.TopCount/10f);
         aChampx10.RegisterRatioTextFunc(()=> $"{score.TopCount} / 10");
         aChampx10.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -69,7 +69,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aChampx30);
         connectSkin("champTotal30", aChampx30);
         score.OnUpdateTopCount.Subscribe(_ => aChampx30.TryAchieving());
-        aChampx30.RegisterRatioFunc(()=>((int)score.TopCount)/30f);
+        aChampx30.RegisterRatioFunc(()=>score.TopCount/30f);
         aChampx30.RegisterRatioTextFunc(()=> $"{score.TopCount} / 30");
         aChampx30.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -77,7 +77,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aChampx50);
         connectSkin("champTotal50", aChampx50);
         score.OnUpdateTopCount.Subscribe(_ => aChampx50.TryAchieving());
-        aChampx50.RegisterRatioFunc(()=>((int)score.TopCount)/50f);
+        aChampx50.RegisterRatioFunc(()=>score.TopCount/50f);
         aChampx50.RegisterRatioTextFunc(()=> $"{score.TopCount} / 50");
         aChampx50.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -85,7 +85,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aChampx100);
         connectSkin("champTotal100", aChampx100);
         score.OnUpdateTopCount.Subscribe(_ => aChampx100.TryAchieving());
-        aChampx100.RegisterRatioFunc(()=>((int)score.TopCount)/100f);
+        aChampx100.RegisterRatioFunc(()=>score.TopCount/100f);
         aChampx100.RegisterRatioTextFunc(()=> $"{score.TopCount} / 100");
         aChampx100.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -93,7 +93,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aChampx200);
         connectSkin("champTotal200", aChampx200);
         score.OnUpdateTopCount.Subscribe(_ => aChampx200.TryAchieving());
-        aChampx200.RegisterRatioFunc(()=>((int)score.TopCount)/200f);
+        aChampx200.RegisterRatioFunc(()=>score.TopCount/200f);
         aChampx200.RegisterRatioTextFunc(()=> $"{score.TopCount} / 200");
         aChampx200.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
         
@@ -187,7 +187,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         StateManager.Init.OnEnd.Subscribe(_ => aLogin.TryAchieving());
         // One is subtracted so the first day shows 0/1 and the second day 1/1; with a total of 5
         // days the ratio is 4.
-        aLogin.RegisterRatioFunc(()=>((int)userData.GetTotalLoginDays()-1)/1f);
+        aLogin.RegisterRatioFunc(()=>(userData.GetTotalLoginDays()-1)/1f);
         aLogin.RegisterRatioTextFunc(()=> $"{(userData.GetTotalLoginDays()-1)}/1");
         aLogin.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -197,7 +197,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         connectSkin("loginContinue7", aLoginC7);
         StateManager.Init.OnEnd.Subscribe(_ => aLoginC7.TryAchieving());
         // Progress is continuous days over 7, so 3 days shows 3/7 and a ratio of about 0.43.
-        aLoginC7.RegisterRatioFunc(()=>(int)userData.GetContinuousLoginDays()/7f);
+        aLoginC7.RegisterRatioFunc(()=>userData.GetContinuousLoginDays()/7f);
         aLoginC7.RegisterRatioTextFunc(()=> $"{userData.GetContinuousLoginDays()}/7");
         aLoginC7.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -208,7 +208,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aRank1);
         connectSkin("Rank1Silver", aRank1);
         score.OnUpdateRank.Subscribe(rank => aRank1.TryAchieving());
-        aRank1.RegisterRatioFunc(()=>(int)score.Rank/6f);
+        aRank1.RegisterRatioFunc(()=>score.Rank/6f);
         aRank1.RegisterRatioTextFunc(()=> $"{score.Rank}/6");
         aRank1.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -217,7 +217,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aRank2);
         connectSkin("Rank2Gold", aRank2);
         score.OnUpdateRank.Subscribe(rank => aRank2.TryAchieving());
-        aRank2.RegisterRatioFunc(()=>(int)score.Rank/12f);
+        aRank2.RegisterRatioFunc(()=>score.Rank/12f);
         aRank2.RegisterRatioTextFunc(()=> $"{score.Rank}/12");
         aRank2.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -226,7 +226,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aRank3);
         connectSkin("Rank3Diamond", aRank3);
         score.OnUpdateRank.Subscribe(rank => aRank3.TryAchieving());
-        aRank3.RegisterRatioFunc(()=>(int)score.Rank/18f);
+        aRank3.RegisterRatioFunc(()=>score.Rank/18f);
         aRank3.RegisterRatioTextFunc(()=> $"{score.Rank}/18");
         aRank3.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -235,7 +235,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aRank4);
         connectSkin("Rank4Expert", aRank4);
         score.OnUpdateRank.Subscribe(rank => aRank4.TryAchieving());
-        aRank4.RegisterRatioFunc(()=>(int)score.Rank/24f);
+        aRank4.RegisterRatioFunc(()=>score.Rank/24f);
         aRank4.RegisterRatioTextFunc(()=> $"{score.Rank}/24");
         aRank4.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -244,7 +244,7 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aRank5);
         connectSkin("Rank5Master", aRank5);
         score.OnUpdateRank.Subscribe(rank => aRank5.TryAchieving());
-        aRank5.RegisterRatioFunc(()=>(int)score.Rank/30f);
+        aRank5.RegisterRatioFunc(()=>score.Rank/30f);
         aRank5.RegisterRatioTextFunc(()=> $"{score.Rank}/30");
         aRank5.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
@@ -253,21 +253,21 @@ public class SnowballAchievement : HyperCasual.SingletonMonoBehaviour<SnowballAc
         achievements.Add(aRank6);
         connectSkin("Rank6Legend", aRank6);
         score.OnUpdateRank.Subscribe(rank => aRank6.TryAchieving());
-        aRank6.RegisterRatioFunc(()=>(int)score.Rank/45f);
+        aRank6.RegisterRatioFunc(()=>score.Rank/45f);
         aRank6.RegisterRatioTextFunc(()=> $"{score.Rank}/45");
         aRank6.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
         var aRank6_1 = achievementManager.MakeNewAchievement("Rank6Legend2", LangLocalizer.Loc("skin.achieveranksub", LangLocalizer.Loc("common.rank.mythic"), "20"), ()=>score.Rank >= 55, "Default");
         achievements.Add(aRank6_1);
         connectSkin("Rank6Legend2", aRank6_1);
         score.OnUpdateRank.Subscribe(rank => aRank6_1.TryAchieving());
-        aRank6_1.RegisterRatioFunc(()=>(int)score.Rank/55f);
+        aRank6_1.RegisterRatioFunc(()=>score.Rank/55f);
         aRank6_1.RegisterRatioTextFunc(()=> $"{score.Rank}/55");
         aRank6_1.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
         var aRank6_2 = achievementManager.MakeNewAchievement("Rank6Legend3", LangLocalizer.Loc("skin.achieveranksub", LangLocalizer.Loc("common.rank.mythic"), "50"), ()=>score.Rank >= 85, "Default");
         achievements.Add(aRank6_2);
         connectSkin("Rank6Legend3", aRank6_2);
         score.OnUpdateRank.Subscribe(rank => aRank6_2.TryAchieving());
-        aRank6_2.RegisterRatioFunc(()=>(int)score.Rank/85f);
+        aRank6_2.RegisterRatioFunc(()=>score.Rank/85f);
         aRank6_2.RegisterRatioTextFunc(()=> $"{score.Rank}/85");
         aRank6_2.AddListenerOnAchieved(a=>HyperCasual.SingletonMonoBehaviour<ActivePopup>.Instance.OpenAchievePopup(a));
 
