@@ -74,8 +74,8 @@ public class ActivePopup : SingletonMonoBehaviour<ActivePopup>
             if (reservedQueue.Count <= 0)
                 break;
 
-            Achievement a = reservedQueue.Dequeue();
-            SkinUI.SkinUIData skinData = SkinUI.Instance.GetSkinFromAchievement(a);
+            Achievement achievement = reservedQueue.Dequeue();
+            SkinUI.SkinUIData skinData = SkinUI.Instance.GetSkinFromAchievement(achievement);
             // Achievements without skin data or a UI model are dropped without a wait, so the next
             // one shows at once.
             if (null == skinData)

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class AdController : SingletonMonoBehaviour<AdController>
 {
-    bool ShowReward = false;
+    bool rewardShown = false;
 
     public void ShowIntersticialWhenGameEnd(System.Action action)
     { 
@@ -33,7 +33,7 @@ public class AdController : SingletonMonoBehaviour<AdController>
     {
         // The interstitial is skipped once after a reward ad has succeeded; skipping clears the
         // flag, so the next cancel shows it again.
-        if(!ShowReward)
+        if(!rewardShown)
         {
             SettingsObject<AdManager>.Instance.ShowInterstitialWithKey("ad_of_cancel_reward_roulette",
                 () =>
@@ -47,7 +47,7 @@ public class AdController : SingletonMonoBehaviour<AdController>
         }
         else
         {
-            ShowReward = false;
+            rewardShown = false;
 
             action();
         }
@@ -60,7 +60,7 @@ public class AdController : SingletonMonoBehaviour<AdController>
                 {
                     // Marks that a reward ad was watched. The roulette-cancel interstitial checks
                     // this.
-                    ShowReward = true;
+                    rewardShown = true;
                     success();
                 },
             _ =>
@@ -74,7 +74,7 @@ public class AdController : SingletonMonoBehaviour<AdController>
         SettingsObject<AdManager>.Instance.ShowRewardBasedVideoWithKey("spin_roulette",
             _ =>
                 {
-                    ShowReward = true;
+                    rewardShown = true;
                     success();
                 },
             _ =>
@@ -88,7 +88,7 @@ public class AdController : SingletonMonoBehaviour<AdController>
         SettingsObject<AdManager>.Instance.ShowRewardBasedVideoWithKey("double_exp",
             _ =>
                 {
-                    ShowReward = true;
+                    rewardShown = true;
                     success();
                 },
             _ =>
@@ -99,7 +99,7 @@ public class AdController : SingletonMonoBehaviour<AdController>
 
     public void ShowRewardWhenRestartTournament(System.Action success, System.Action failure)
     {
-        // Unlike the other reward ads, this one does not set ShowReward.
+        // Unlike the other reward ads, this one does not set rewardShown.
         SettingsObject<AdManager>.Instance.ShowRewardBasedVideoWithKey("restart_tournament",
             _ => success(),
             _ => failure());

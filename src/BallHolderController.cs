@@ -268,8 +268,8 @@ public class BallHolderController : MonoBehaviour
         direction.y = Mathf.Abs(direction.y) * direction.y;
         if (direction.magnitude > 0)
         {
-            var lookingAngle = Vector3.Slerp(transform.forward, direction, RotateSensitivity);
-            var lookingQua = Quaternion.LookRotation(lookingAngle, Vector3.up);
+            var lookDirection = Vector3.Slerp(transform.forward, direction, RotateSensitivity);
+            var lookingQua = Quaternion.LookRotation(lookDirection, Vector3.up);
             rigid.MoveRotation(lookingQua);
             var beforePosition = transform.position;
             var finalMoveSensitivity = MoveSensitivity;
@@ -282,7 +282,7 @@ public class BallHolderController : MonoBehaviour
 
             // Larger characters move faster: at scale 2 the step is multiplied by 1.2.
             rigid.MovePosition(rigid.position +
-                               multiplierSpeed * finalMoveSensitivity * lookingAngle *
+                               multiplierSpeed * finalMoveSensitivity * lookDirection *
                                ((transform.localScale.x - 1) * 0.2f + 1));
             var diff = rigid.position - beforePosition;
             var distance = diff.magnitude;
@@ -380,9 +380,9 @@ public class BallHolderController : MonoBehaviour
         {
             // heldBall is cleared before Crash, so OnDestroyOwnsBall finds no match and does not
             // start a second ball.
-            var tmp = heldBall;
+            var ballToCrash = heldBall;
             heldBall = null;
-            tmp.Crash();
+            ballToCrash.Crash();
             MakeSnowBall(0, 1.5f);
         }
 

@@ -72,20 +72,20 @@ public class CameraState : MonoBehaviour {
 
         StateManager.Result.OnStart.Subscribe(_ => {
                 // キルカメラ
-                var b = Player.lastBlowPlayer;
-                if (isKillCamMode && b != null) {
+                var blower = Player.lastBlowPlayer;
+                if (isKillCamMode && blower != null) {
                     // A blower that is already dead is not followed, so the camera stays where it
                     // stopped.
-                    if (b.isDead) {
+                    if (blower.isDead) {
                         return;
                     }
                     
                     cameraRig.enabled = true;
-                    cameraRig.ChangeTarget(b.transform);
+                    cameraRig.ChangeTarget(blower.transform);
 
                     // Stops following once the followed character dies. A new handler is added on
                     // each result.
-                    b.OnDead += () => {
+                    blower.OnDead += () => {
                         cameraRig.enabled = false;
                     };
                 }

@@ -110,7 +110,7 @@ public class Field : MonoBehaviour {
         // Spreads the breaks evenly over one play: a 60 second play with 20 parts breaks one every
         // 3 seconds.
         breakPerTime = FieldManager.Instance.TimeofOnePlay
-                       / (BreakableParts.Count * 1);
+                       / BreakableParts.Count;
 
         // Stops blinking coroutines that are still running, so they do not recolour a part after
         // the reset.
@@ -244,10 +244,10 @@ public class Field : MonoBehaviour {
             }
 
             while (queue.Count != 0) {
-                var num = queue.Dequeue();
+                var node = queue.Dequeue();
 
-                for (var j = 0; j < connections[num].Length; j++) {
-                    var next = connections[num][j];
+                for (var j = 0; j < connections[node].Length; j++) {
+                    var next = connections[node][j];
 
                     if (currentChecked[next]) {
                         continue;
@@ -259,14 +259,14 @@ public class Field : MonoBehaviour {
                 }
             }
 
-            var counter = true;
+            var allReached = true;
 
             // The candidate is valid only when the fill reached every remaining part.
             for (var j = 0; j < currentChecked.Length; j++) {
-                counter &= currentChecked[j];
+                allReached &= currentChecked[j];
             }
 
-            if (counter) {
+            if (allReached) {
                 return current;
             }
         }

@@ -38,9 +38,9 @@ public class FieldManager : SingletonMonoBehaviour<FieldManager>
         
         // The stage rotates by play count. With 3 stages, counts 0 to 5 give stages 0, 1, 2, 0, 1,
         // 2. An empty stages array throws here.
-        var n = SingletonMonoBehaviour<ScoreManager>.Instance.PlayCount % stages.Length;
+        var stageIndex = SingletonMonoBehaviour<ScoreManager>.Instance.PlayCount % stages.Length;
 
-        currentField = stages[n];
+        currentField = stages[stageIndex];
         currentField.gameObject.SetActive(true);
 
         currentField.Reset();

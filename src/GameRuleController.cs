@@ -90,9 +90,9 @@ public class GameRuleController : HyperCasual.SingletonMonoBehaviour<GameRuleCon
         shuffledSpawnPoints = points.OrderBy(_=>Guid.NewGuid()).ToArray();
     }
 
-    void SetEnemies(int playerNum)
+    void SetEnemies(int enemyCount)
     {
-        for (int i = 0; i < playerNum; i++)
+        for (int i = 0; i < enemyCount; i++)
         {
             CreateEnemy(i);
         }
@@ -198,9 +198,9 @@ public class GameRuleController : HyperCasual.SingletonMonoBehaviour<GameRuleCon
         }
         nowPlayerCount--;
 
-        var isCharacterLose = Player != machine;
+        var isEnemy = Player != machine;
 
-        if (isCharacterLose)
+        if (isEnemy)
         {
             activeEnemies.Remove(machine);
             Destroy(machine.gameObject, 2f);

@@ -17,7 +17,7 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
 
     Vector3 scaleupTextDefPos;
 
-    List<NameAnchor> enemyNameList = new List<NameAnchor>();
+    List<NameAnchor> nameAnchorList = new List<NameAnchor>();
     List<DirectionGuide> dirGuideList = new List<DirectionGuide>();
 
     private void Start()
@@ -44,12 +44,12 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
             .Subscribe(_ =>
             {
                 int count = 0;
-                enemyNameList[count].Camera = Camera;
-                enemyNameList[count++].SetPlayer(player);
+                nameAnchorList[count].Camera = Camera;
+                nameAnchorList[count++].SetPlayer(player);
 
                 foreach (var enemy in GameRuleController.Instance.ActiveEnemies)
                 {
-                    enemyNameList[count].SetPlayer(enemy);
+                    nameAnchorList[count].SetPlayer(enemy);
                     dirGuideList[count - 1].Init(enemy, UnityEngine.Random.ColorHSV());
                     count++;
                 }
@@ -89,7 +89,7 @@ public class InGameUI : SingletonMonoBehaviour<InGameUI>
             var nameAnchor = Instantiate(nameAnchorPrefab, transform);
             nameAnchor.transform.SetAsFirstSibling();
             nameAnchor.Camera = Camera;
-            enemyNameList.Add(nameAnchor);
+            nameAnchorList.Add(nameAnchor);
         }
 
         // One guide per opponent, which is one fewer than the name tags.

@@ -46,8 +46,7 @@ public class NameAnchor : MonoBehaviour
             return;
         }
 
-        Vector3 pos = transform.position;
-        pos = RectTransformUtility.WorldToScreenPoint(Camera, Target.position);
+        Vector3 pos = RectTransformUtility.WorldToScreenPoint(Camera, Target.position);
         // Raised 80 screen pixels per unit of the target's local y scale, so larger players get a
         // higher tag.
         pos.y += 80 * Target.localScale.y;

@@ -13,12 +13,12 @@ public class RoulettePart : MonoBehaviour
     {
         // Angles in degrees, negated so the segments run clockwise. A segment starting at 0.25
         // with probability 0.1 spans from -90 to -126.
-        float befProb = -reward.accumulationProb * 360;
-        float aftProb = -(reward.accumulationProb + reward.probability) * 360;
+        float startAngle = -reward.accumulationProb * 360;
+        float endAngle = -(reward.accumulationProb + reward.probability) * 360;
 
         // Half the segment's sweep. Labels are rotated by this relative to the rotated base so
         // they sit at the segment's middle, for example -18 for a 0.1 segment.
-        float localAngle = (aftProb - befProb) * 0.5f;
+        float localAngle = (endAngle - startAngle) * 0.5f;
 
         // 各部分の大きさや色
         Base.fillAmount    = reward.probability;

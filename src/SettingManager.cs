@@ -380,8 +380,7 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager>
     [ContextMenu("DeleteSettingData")]
     public void DeleteSetting()
     {
-        var store = KeyValueStore.Get("SnowballSetting");
-        store.RemoveAll();
+        KeyValueStore.Get("SnowballSetting").RemoveAll();
     }
 
 }

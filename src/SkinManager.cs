@@ -40,24 +40,24 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager>
 
     public Model GetRandomSkin(int rank)
     {
-        int r = 0;
+        int skinCount = 0;
 
         // Ranks 1 to 2 draw from the first 8 prefabs, 3 to 6 from the first 19, higher ranks from
         // all; SkinPrefabs must hold at least 19 entries.
         if (rank <= 2)
         {
-            r = 8;
+            skinCount = 8;
         }
         else if (rank <= 6)
         {
-            r = 19;
+            skinCount = 19;
         }
         else
         {
-            r = SkinPrefabs.Length;
+            skinCount = SkinPrefabs.Length;
         }
 
-        int randSkin = UnityEngine.Random.Range(0, r);
+        int randSkin = UnityEngine.Random.Range(0, skinCount);
         int randColor = UnityEngine.Random.Range(0, Colors.Length);
         return GetSkin(randSkin, randColor);
     }
@@ -80,8 +80,7 @@ public class SkinManager : SingletonMonoBehaviour<SkinManager>
             skinData = SettingsObject<HyperCasual.User.SkinManager>.Instance.GetSkinGroup("Character").Skins[0].Obj as SkinData;
         }
 
-        Model skin = Instantiate(skinData.SkinPrefab);
-        return skin;
+        return Instantiate(skinData.SkinPrefab);
     }
 
     public Color GetColorByIndex(int idx)

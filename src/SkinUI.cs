@@ -176,9 +176,8 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
         };
         scrollSnap.OnFinishSnap += index => {
             var skinData = skinDataList[index];
-            // Despite its name, canEquip is true while the skin is still locked (its achievement
-            // is not yet achieved); skins with no achievement count as usable.
-            bool canEquip = skinData.achievement != null && !skinData.achievement.IsAchieved;
+            // A skin with no achievement counts as unlocked.
+            bool isLocked = skinData.achievement != null && !skinData.achievement.IsAchieved;
             bool thisSkinHasNoGauge = skinData.achievement == null;
 
             // A skin with no achievement shows no gauge. A locked VIP skin shows the gauge but
@@ -187,11 +186,11 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
             if (!thisSkinHasNoGauge)
             {
                 achievementGauge.UpdateStatus(skinData);
-                achievementGauge.SetGaugeActive(canEquip && !skinData.skinData.isForVip);
+                achievementGauge.SetGaugeActive(isLocked && !skinData.skinData.isForVip);
             }
 
-            ColorSelectorBase.gameObject.SetActive(!canEquip && skinData.skinData.CanChangeColor);
-            SelectSkinButton.gameObject.SetActive(!canEquip);
+            ColorSelectorBase.gameObject.SetActive(!isLocked && skinData.skinData.CanChangeColor);
+            SelectSkinButton.gameObject.SetActive(!isLocked);
             currentIndex = index;
             if (skinData.skinData.CanChangeColor)
             {
@@ -200,7 +199,7 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
                 selectedColor = skinData.skinUiInstance.GetColor();
             }
 
-            OpenVipButton.gameObject.SetActive(skinData.skinData.isForVip && canEquip && SettingManager.Instance.EnableVipRoute);
+            OpenVipButton.gameObject.SetActive(skinData.skinData.isForVip && isLocked && SettingManager.Instance.EnableVipRoute);
         };
             
         // Indexes skinDataList directly, so an empty skin list throws here.
@@ -221,10 +220,10 @@ public class SkinUI : SingletonMonoBehaviour<SkinUI>
         HasUnusedSkin = false;
         foreach(var skinData in skinDataList)
         {
-            bool canEquip = skinData.achievement?.IsAchieved == false;
+            bool isLocked = skinData.achievement?.IsAchieved == false;
             // Locked previews are pushed forward (z 200) and unlocked ones sit at z -100, which
             // sets their visual depth on the page.
-            skinData.skinUiInstance.transform.localPosition = canEquip ? Vector3.forward * 200 : Vector3.back * 100;
+            skinData.skinUiInstance.transform.localPosition = isLocked ? Vector3.forward * 200 : Vector3.back * 100;
             skinData.newSkinIcon.SetActive(skinData.skin.IsNew());
             HasUnusedSkin |= skinData.skin.IsNew();
         }

@@ -86,9 +86,7 @@ public class StateManager : SingletonMonoBehaviour<StateManager>
         /// </summary>
         public void ShiftTo(State next)
         {
-            bool shift = CanShiftTo(next);
-
-            if (!shift)
+            if (!CanShiftTo(next))
             {
                 // Unregistered transitions are ignored silently.
                 return;

@@ -15,15 +15,15 @@ public class SwipeControllerView : MonoBehaviour
         var dir   = input.Direction;
         var angle = Mathf.Atan2(dir.z, dir.x) * Mathf.Rad2Deg;
         // The arrow tip moves from the centre out to half the rig's width at full input.
-        var volt  = dir.magnitude * arrawRig.rect.width * 0.5f;
+        var offset = dir.magnitude * arrawRig.rect.width * 0.5f;
         
         // With no input the arrow points up and sits at the centre.
         if (dir.magnitude <= 0f) {
             angle =  90f;
-            volt  =  0f;
+            offset =  0f;
         }
         
         arrawRig.rotation = Quaternion.Euler(0, 0, angle);
-        arraw.localPosition = new Vector3(volt, 0, 0);
+        arraw.localPosition = new Vector3(offset, 0, 0);
     }
 }

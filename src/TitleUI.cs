@@ -344,8 +344,8 @@ public class TitleUI : SingletonMonoBehaviour<TitleUI>
             {
                 // After the tournament finishes, this counts down to local midnight. At 21:30:15
                 // it shows 02:29:45.
-                System.TimeSpan nextDate = DateTime.Today + TimeSpan.FromDays(1) - DateTime.Now;
-                TournamentTimer.text = nextDate.ToString(@"hh\:mm\:ss");
+                System.TimeSpan untilMidnight = DateTime.Today + TimeSpan.FromDays(1) - DateTime.Now;
+                TournamentTimer.text = untilMidnight.ToString(@"hh\:mm\:ss");
             }
             else
             {
@@ -401,8 +401,8 @@ public class TitleUI : SingletonMonoBehaviour<TitleUI>
 
         // True only in round 1 while the tournament is not finished; then a "can play" label
         // replaces the countdown and the timer coroutine is stopped.
-        bool areFinishedToday = TournamentManager.Instance.currentRound == 1 && !TournamentManager.Instance.isFinished;
-        if (areFinishedToday)
+        bool canStartTournament = TournamentManager.Instance.currentRound == 1 && !TournamentManager.Instance.isFinished;
+        if (canStartTournament)
         {
             TournamentStatusText.text = string.Empty;
             TournamentTimer.text = LangLocalizer.Loc("tournament.canplay");

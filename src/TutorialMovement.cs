@@ -20,11 +20,11 @@ public class TutorialMovement : MonoBehaviour
         }
 
         // 8の字を描くLissajous図形
-        var y = Mathf.Sin(t);
+        var x = Mathf.Sin(t);
         // Sin multiplied by its absolute value keeps the sign but flattens the curve near the
         // center, so the finger lingers at the sides.
-        y *= Mathf.Abs(y); // 指定の曲線
+        x *= Mathf.Abs(x); // 指定の曲線
         // The vertical axis runs at twice the horizontal frequency, which traces a figure eight.
-        this.Finger.localPosition = new Vector3(y * width, Mathf.Sin(2 * t) * height, 0);
+        this.Finger.localPosition = new Vector3(x * width, Mathf.Sin(2 * t) * height, 0);
     }
 }
