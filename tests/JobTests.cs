@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-    // One test a job (PLAN.md's list), each through the start as a user runs it.
+    // One test a job (the README's list), each through the start as a user runs it.
     public class JobTests
     {
         readonly Game game = new Game();
